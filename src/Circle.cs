@@ -534,7 +534,7 @@ public class Circle : MonoBehaviour
 		Vector3 v2 					= m_OldPos - screenPointCircle;
 		
 		// Compute angle difference
-		float angle 	= Vector3.Angle( v2, v1 );
+		float fDragAngle 	= Vector3.Angle( v2, v1 );
 		
 		// Compute sign
 		float fSign 	= Mathf.Sign( Vector3.Dot( Vector3.Cross( v2, v1 ), Vector3.forward ) );
@@ -543,11 +543,11 @@ public class Circle : MonoBehaviour
 		m_OldPos = currentPos;
 		
 		// Check if angle bigger than X grades
-		if( angle > 0.1f )
+		if( fDragAngle > 0.1f )
 		{
 			// Scaling by 0.01 gives radians for RotateAround, so m_fAngleAdded adds up in radians
 			// until StopMoving converts it.
-			float fAngle = angle * fSign * 0.01f;
+			float fAngle = fDragAngle * fSign * 0.01f;
 			m_Transform.RotateAround( Vector3.forward, fAngle );
 			RotateBalls(fAngle * 2);
 			

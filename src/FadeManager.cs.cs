@@ -63,7 +63,7 @@ public class FadeManager : MonoBehaviour
         }
     }
 
-    public void FadeOut(float duration, OnFinishFade callback)
+    public void FadeOut(float duration, OnFinishFade callback = null)
     {
         if ( ! IsFading() )
         {

@@ -538,7 +538,7 @@ public class SoundManager : MonoBehaviour
 		PlaySound(clip, 1.0f, false);
 	}
 	
-	public void PlaySound(AudioClip clip, float _fVolume, bool _bLoop)
+	public void PlaySound(AudioClip clip, float _fVolume, bool _bLoop = false)
     {
         if (!m_bActive || m_bLockPlay)
 			return;

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Marker that follows its parent Ball and pulses its alpha and scale; it fades in, holds, then
 /// pulses until hidden.
 /// </summary>
-public class Indicator : MonoBehaviour
+public class BallIndicator : MonoBehaviour
 {
 	private bool m_bHiding = false;
 	private bool m_bShowing = false;
