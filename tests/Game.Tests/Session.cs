@@ -68,6 +68,58 @@ namespace Game.Tests
             return s;
         }
 
+        /// <summary>
+        /// Drags a ring by the given world angle (degrees, counter-clockwise on screen) from its outermost
+        /// unshared ball, along an arc around the ring's centre. The ring turns 0.01 radians a degree of
+        /// mouse sweep, so the mouse sweeps about 1.75 times the angle.
+        /// </summary>
+        public void DragRing(int ring, float degrees)
+        {
+            Circle circle = Find<GameplayManager>().GetCircles()[ring];
+            Camera camera = Camera.main;
+            Transform ball = null;
+            foreach (Ball b in UnityEngine.Object.FindObjectsOfType(typeof(Ball)))
+                if (b.transform.parent == circle.transform && !b.IsShared() && (ball == null || b.transform.position.sqrMagnitude > ball.position.sqrMagnitude))
+                    ball = b.transform;
+            Vector3 centre = camera.WorldToScreenPoint(circle.transform.position);
+            Vector3 start = camera.WorldToScreenPoint(ball.position) - centre;
+            float radius = start.magnitude, from = Mathf.Atan2(start.y, start.x);
+            float sweep = degrees / (0.01f * Mathf.Rad2Deg) * Mathf.Deg2Rad;
+            int steps = Mathf.CeilToInt(Mathf.Abs(sweep) / 0.3f);
+            Run(Mouse("down", centre, radius, from), Mouse("move", centre, radius, from));
+            for (int i = 1; i <= steps; i++) Run(Mouse("move", centre, radius, from + sweep * i / steps));
+            Run(Mouse("up", centre, radius, from + sweep), "wait 1.5");
+        }
+
+        static string Mouse(string command, Vector3 centre, float radius, float angle)
+        {
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.###} {2:0.###}", command,
+                centre.x + radius * Mathf.Cos(angle), UnityEngine.Screen.height - (centre.y + radius * Mathf.Sin(angle)));
+        }
+
+        /// <summary>The scramble the game made: ring, angle and sign of each move, as it applied them.</summary>
+        public static (int ring, float angle)[] Scramble()
+        {
+            Array moves = (Array)Field(Find<GameplayManager>(), "m_SolutionMovements");
+            var result = new (int, float)[moves.Length];
+            for (int i = 0; i < moves.Length; i++)
+            {
+                object m = moves.GetValue(i);
+                result[i] = ((int)Field(m, "eCirclePos"), (float)Field(m, "fAngleMove") * (float)Field(m, "fAngleSign"));
+            }
+            return result;
+        }
+
+        /// <summary>Undoes the scramble by dragging each ring back, last move first, a little past the slot.</summary>
+        public void SolveByDragging()
+        {
+            var moves = Scramble();
+            for (int i = moves.Length - 1; i >= 0; i--)
+                DragRing(moves[i].ring, moves[i].angle + 5f * Mathf.Sign(moves[i].angle));
+        }
+
+        public static string State() { return Field(Find<GameplayManager>(), "m_eGameState").ToString(); }
+
         public void AssertNoExceptions()
         {
             Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
