@@ -111,11 +111,14 @@ namespace Game.Tests
         }
 
         /// <summary>Undoes the scramble by dragging each ring back, last move first, a little past the slot.</summary>
-        public void SolveByDragging()
+        public void SolveByDragging(Action beforeLastMove = null)
         {
             var moves = Scramble();
             for (int i = moves.Length - 1; i >= 0; i--)
+            {
+                if (i == 0 && beforeLastMove != null) beforeLastMove();
                 DragRing(moves[i].ring, moves[i].angle + 5f * Mathf.Sign(moves[i].angle));
+            }
         }
 
         public static string State() { return Field(Find<GameplayManager>(), "m_eGameState").ToString(); }
