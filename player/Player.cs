@@ -61,7 +61,8 @@ namespace GamePlayer
                     Frame();
                     break;
                 case "type":
-                    Input.TypeText(line.Trim().Substring(4).TrimStart());
+                    string typed = line.TrimStart();
+                    Input.TypeText(typed.Length > 5 ? typed.Substring(5) : string.Empty);
                     Frame();
                     break;
                 case "pause":

@@ -1,0 +1,135 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class OptionsTests
+    {
+        // Arrow buttons in drawing order: left arrows of rows 0-5, then right arrows of rows 0-5.
+        const int Language = 0, Sound = 1, Helper = 2, Timer = 3, FullScreen = 4, Slot = 5, Right = 6;
+
+        static Session Options(string dataPath = null)
+        {
+            Session s = Session.AtMenu(dataPath);
+            s.Click("Options");
+            return s;
+        }
+
+        static void Arrow(Session s, int index)
+        {
+            GUIDrawn arrow = GUI.Drawn.Where(d => d.kind == "button" && d.text == "").ElementAt(index);
+            s.Run(string.Format("click {0:0} {1:0}", arrow.rect.center.x, arrow.rect.center.y), "wait 0.2");
+        }
+
+        [Fact]
+        public void OptionRowsChangeTheirSettings()
+        {
+            Session s = Options();
+            Arrow(s, Language + Right);
+            Assert.Equal(1, PlayerPrefs.GetInt("0LANGUAGE"));
+            Assert.NotNull(Session.Drawn("label", "Idioma"));
+            Assert.NotNull(Session.Drawn("texture", "SloganSmall1"));
+            Arrow(s, Language);
+            Arrow(s, Language);
+            Assert.Equal(2, PlayerPrefs.GetInt("0LANGUAGE"));
+            Arrow(s, Language + Right);
+
+            SoundManager sound = Session.Find<SoundManager>();
+            Arrow(s, Sound);
+            Assert.Equal(0, PlayerPrefs.GetInt("0SOUND_ON"));
+            Assert.Equal(0f, sound.GetMusicVolume());
+            Assert.Equal(0f, sound.GetSoundVolume());
+            Assert.Contains("sound \"MenuMusic\" volume 0.00", s.Screen());
+            Arrow(s, Sound + Right);
+            Assert.Equal(1f, sound.GetMusicVolume());
+
+            Arrow(s, Helper);
+            Assert.Equal(0, PlayerPrefs.GetInt("0HELPER_ON"));
+            Arrow(s, FullScreen);
+            Assert.False(Screen.fullScreen);
+            Assert.Equal(0, PlayerPrefs.GetInt("0FULL_SCREEN"));
+            Arrow(s, Timer);
+            Assert.Equal(1, PlayerPrefs.GetInt("0SHOW_TIMER"));
+
+            // Each player slot keeps its own settings and name.
+            Arrow(s, Slot + Right);
+            Assert.Equal(1, PlayerPrefs.GetInt("PROFILE"));
+            Assert.NotNull(Session.Drawn("textarea", "PLAYER 2"));
+            Arrow(s, Slot);
+            Arrow(s, Slot);
+            Assert.Equal(2, PlayerPrefs.GetInt("PROFILE"));
+            Arrow(s, Slot + Right);
+            Assert.Equal(0, PlayerPrefs.GetInt("PROFILE"));
+
+            s.Click("BACK");
+            Assert.Equal(MenuState.MenuType.MENU_MAIN, Session.Find<MainMenu>().GetCurrentStateType());
+            Assert.True(new FileInfo(s.ProfileFile).Length > 0);
+            s.Click("Relax mode");
+            s.Click("GO!");
+            s.Run("wait 10");
+            Assert.Contains(GUI.Drawn, d => d.text.StartsWith("Time: 00:00:0"));
+            s.AssertNoExceptions();
+        }
+
+        [Fact]
+        public void NicknameIsTypedCutAtTenAndBlankBecomesTheDefault()
+        {
+            Session s = Options();
+            GUIDrawn area = Session.Drawn("textarea", "PLAYER 1");
+            s.Run(string.Format("click {0:0} {1:0}", area.rect.center.x, area.rect.center.y), "type  the great one", "wait 0.1");
+            Assert.Equal("PLAYER 1 t", PlayerPrefs.GetString("0NICK"));
+            for (int i = 0; i < 10; i++) s.Run("key Backspace");
+            s.Run("wait 0.1");
+            Assert.Equal("", PlayerPrefs.GetString("0NICK"));
+            s.Run("type Ana", "wait 0.1");
+            Assert.Equal("Ana", PlayerPrefs.GetString("0NICK"));
+            for (int i = 0; i < 3; i++) s.Run("key Backspace");
+            s.Run("type    ");
+            Arrow(s, Slot + Right);
+            Arrow(s, Slot);
+            Assert.Equal("PLAYER 1", PlayerPrefs.GetString("0NICK"));
+        }
+
+        [Fact]
+        public void ResetPlayerAsksAndOnlyConfirmClears()
+        {
+            Session s = Options();
+            Session.Find<ConfigGame>().UnlockAllLevelsLastWithOneStar();
+            s.Click("Reset player");
+            Assert.NotNull(Session.Drawn("label", "Delete all the progress of this player?"));
+            s.Click("Cancel");
+            Assert.Equal(3, PlayerPrefs.GetInt("0SCORE_LEVEL_0"));
+            s.Click("Reset player");
+            s.Click("Confirm");
+            Assert.Equal(0, PlayerPrefs.GetInt("0SCORE_LEVEL_0"));
+            Assert.Equal(0, PlayerPrefs.GetInt("0BEST_LEVEL"));
+            Assert.Equal(0, PlayerPrefs.GetInt("0PERGAMINO_0"));
+            Assert.Null(Session.Drawn("label", "Delete all the progress of this player?"));
+        }
+
+        [Fact]
+        public void CreditsScrollUpAndReturnToOptions()
+        {
+            Session s = Options();
+            File.Delete(s.ProfileFile);
+            File.Create(s.ProfileFile).Close();
+            s.Click("Credits");
+            Assert.True(new FileInfo(s.ProfileFile).Length > 0);
+            Assert.Equal(MenuState.MenuType.MENU_CREDITS, Session.Find<MainMenu>().GetCurrentStateType());
+            GUIDrawn title = Session.Drawn("label", "Game design");
+            Assert.NotNull(title);
+            s.Run("wait 2");
+            GUIDrawn later = Session.Drawn("label", "Game design");
+            Assert.True(later.rect.y < title.rect.y - 50);
+            Assert.True(later.alpha > title.alpha);
+            s.Run("wait 60");
+            Assert.Equal(MenuState.MenuType.MENU_OPTIONS, Session.Find<MainMenu>().GetCurrentStateType());
+
+            s.Click("Credits");
+            s.Click("");
+            Assert.Equal(MenuState.MenuType.MENU_OPTIONS, Session.Find<MainMenu>().GetCurrentStateType());
+        }
+    }
+}
