@@ -60,9 +60,10 @@ namespace Game.Tests
         }
 
         /// <summary>Starts the game and waits until the main menu has faded in.</summary>
-        public static Session AtMenu(string dataPath = null)
+        public static Session AtMenu(string dataPath = null, string screen = "1024x768")
         {
-            Session s = new Session(dataPath);
+            string[] size = screen.Split('x');
+            Session s = new Session(dataPath, int.Parse(size[0]), int.Parse(size[1]));
             s.Run("wait 12");
             Assert.Equal("Menu", Application.loadedLevelName);
             return s;
@@ -73,7 +74,7 @@ namespace Game.Tests
         /// unshared ball, along an arc around the ring's centre. The ring turns 0.01 radians a degree of
         /// mouse sweep, so the mouse sweeps about 1.75 times the angle.
         /// </summary>
-        public void DragRing(int ring, float degrees)
+        public void DragRing(int ring, float degrees, Action afterEachMove = null)
         {
             Circle circle = Find<GameplayManager>().GetCircles()[ring];
             Camera camera = Camera.main;
@@ -87,7 +88,11 @@ namespace Game.Tests
             float sweep = degrees / (0.01f * Mathf.Rad2Deg) * Mathf.Deg2Rad;
             int steps = Mathf.CeilToInt(Mathf.Abs(sweep) / 0.3f);
             Run(Mouse("down", centre, radius, from), Mouse("move", centre, radius, from));
-            for (int i = 1; i <= steps; i++) Run(Mouse("move", centre, radius, from + sweep * i / steps));
+            for (int i = 1; i <= steps; i++)
+            {
+                Run(Mouse("move", centre, radius, from + sweep * i / steps));
+                if (afterEachMove != null) afterEachMove();
+            }
             Run(Mouse("up", centre, radius, from + sweep), "wait 1.5");
         }
 
