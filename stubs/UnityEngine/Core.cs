@@ -51,8 +51,6 @@ namespace UnityEngine
             return (Object[])result;
         }
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original); }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             Object copy = Engine.Clone(original);
@@ -302,8 +300,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public int childCount { get { return m_Children.Count; } }
         public int GetChildCount() { return m_Children.Count; }

@@ -146,7 +146,6 @@ namespace UnityEngine
 
         public static void DeleteAll() { s_Values.Clear(); }
         public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
-        public static void Save() { }
 
         public static void SetInt(string key, int value) { s_Values[key] = value; }
         public static void SetFloat(string key, float value) { s_Values[key] = value; }

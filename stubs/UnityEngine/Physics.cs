@@ -32,7 +32,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool useGravity = true;
-        public bool isKinematic;
     }
 
     public struct RaycastHit
@@ -40,7 +39,6 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics

@@ -132,7 +132,6 @@ namespace UnityEngine
         }
 
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 
@@ -151,7 +150,6 @@ namespace UnityEngine
         }
 
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
     }
 
     public class Renderer : Component
@@ -322,8 +320,6 @@ namespace UnityEngine
         {
             if (isPlaying) m_StartTime = Time.time;
         }
-
-        public void Stop() { m_StartTime = -1; }
 
         internal override Component CloneComponent()
         {

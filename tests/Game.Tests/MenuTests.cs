@@ -21,6 +21,25 @@ namespace Game.Tests
             s.AssertNoExceptions();
         }
 
+        [Theory]
+        [InlineData("es-ES", "Spanish", "Modo carrera")]
+        [InlineData("ca-ES", "Spanish", "Mode carrera")]
+        [InlineData("fr-FR", "French", "Racing mode")]
+        public void WithNoStoredLanguageTheSystemLanguagePicksSplashAndTexts(string culture, string folder, string racing)
+        {
+            System.Globalization.CultureInfo saved = System.Globalization.CultureInfo.CurrentUICulture;
+            System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo(culture);
+            try
+            {
+                Session s = new Session();
+                s.Run("wait 1");
+                Assert.NotNull(Session.Drawn("texture", "PellaRa/" + folder + "/_Black/splash_1024x768.png"));
+                s.Run("wait 11");
+                Assert.NotNull(Session.Drawn("button", racing));
+            }
+            finally { System.Globalization.CultureInfo.CurrentUICulture = saved; }
+        }
+
         [Fact]
         public void ClicksSkipSplashAndFilm()
         {

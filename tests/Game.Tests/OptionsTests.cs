@@ -17,50 +17,45 @@ namespace Game.Tests
             return s;
         }
 
-        static void Arrow(Session s, int index)
-        {
-            GUIDrawn arrow = GUI.Drawn.Where(d => d.kind == "button" && d.text == "").ElementAt(index);
-            s.Run(string.Format("click {0:0} {1:0}", arrow.rect.center.x, arrow.rect.center.y), "wait 0.2");
-        }
 
         [Fact]
         public void OptionRowsChangeTheirSettings()
         {
             Session s = Options();
-            Arrow(s, Language + Right);
+            s.Arrow(Language + Right);
             Assert.Equal(1, PlayerPrefs.GetInt("0LANGUAGE"));
             Assert.NotNull(Session.Drawn("label", "Idioma"));
             Assert.NotNull(Session.Drawn("texture", "SloganSmall1"));
-            Arrow(s, Language);
-            Arrow(s, Language);
+            s.Arrow(Language);
+            s.Arrow(Language);
             Assert.Equal(2, PlayerPrefs.GetInt("0LANGUAGE"));
-            Arrow(s, Language + Right);
+            s.Arrow(Language + Right);
 
             SoundManager sound = Session.Find<SoundManager>();
-            Arrow(s, Sound);
+            s.Arrow(Sound);
             Assert.Equal(0, PlayerPrefs.GetInt("0SOUND_ON"));
             Assert.Equal(0f, sound.GetMusicVolume());
             Assert.Equal(0f, sound.GetSoundVolume());
             Assert.Contains("sound \"MenuMusic\" volume 0.00", s.Screen());
-            Arrow(s, Sound + Right);
+            s.Arrow(Sound + Right);
             Assert.Equal(1f, sound.GetMusicVolume());
 
-            Arrow(s, Helper);
+            s.Arrow(Helper);
             Assert.Equal(0, PlayerPrefs.GetInt("0HELPER_ON"));
-            Arrow(s, FullScreen);
+            s.Arrow(FullScreen);
             Assert.False(Screen.fullScreen);
             Assert.Equal(0, PlayerPrefs.GetInt("0FULL_SCREEN"));
-            Arrow(s, Timer);
+            s.Arrow(Timer);
             Assert.Equal(1, PlayerPrefs.GetInt("0SHOW_TIMER"));
 
             // Each player slot keeps its own settings and name.
-            Arrow(s, Slot + Right);
+            s.Arrow(Slot + Right);
             Assert.Equal(1, PlayerPrefs.GetInt("PROFILE"));
             Assert.NotNull(Session.Drawn("textarea", "PLAYER 2"));
-            Arrow(s, Slot);
-            Arrow(s, Slot);
+            s.Arrow(Slot);
+            s.Arrow(Slot);
             Assert.Equal(2, PlayerPrefs.GetInt("PROFILE"));
-            Arrow(s, Slot + Right);
+            s.Arrow(Slot + Right);
             Assert.Equal(0, PlayerPrefs.GetInt("PROFILE"));
 
             s.Click("BACK");
@@ -87,8 +82,8 @@ namespace Game.Tests
             Assert.Equal("Ana", PlayerPrefs.GetString("0NICK"));
             for (int i = 0; i < 3; i++) s.Run("key Backspace");
             s.Run("type    ");
-            Arrow(s, Slot + Right);
-            Arrow(s, Slot);
+            s.Arrow(Slot + Right);
+            s.Arrow(Slot);
             Assert.Equal("PLAYER 1", PlayerPrefs.GetString("0NICK"));
         }
 

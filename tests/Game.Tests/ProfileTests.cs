@@ -8,20 +8,15 @@ namespace Game.Tests
 {
     public class ProfileTests
     {
-        static void Arrow(Session s, int index)
-        {
-            GUIDrawn arrow = GUI.Drawn.Where(d => d.kind == "button" && d.text == "").ElementAt(index);
-            s.Run(string.Format("click {0:0} {1:0}", arrow.rect.center.x, arrow.rect.center.y), "wait 0.2");
-        }
 
         [Fact]
         public void QuittingSavesAndTheNextStartLoadsTheProfile()
         {
             Session first = Session.AtMenu();
             first.Click("Options");
-            Arrow(first, 6);
-            Arrow(first, 1);
-            Arrow(first, 3);
+            first.Arrow(6);
+            first.Arrow(1);
+            first.Arrow(3);
             GUIDrawn area = GUI.Drawn.First(d => d.kind == "textarea");
             first.Run(string.Format("click {0:0} {1:0}", area.rect.center.x, area.rect.center.y));
             for (int i = 0; i < 10; i++) first.Run("key Backspace");

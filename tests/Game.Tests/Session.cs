@@ -59,6 +59,13 @@ namespace Game.Tests
             Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0:0} {1:0}", button.rect.center.x, button.rect.center.y), "wait 1.2");
         }
 
+        /// <summary>Clicks the centre of the nth button drawn with no text (options arrows: left 0-5, right 6-11).</summary>
+        public void Arrow(int index)
+        {
+            GUIDrawn arrow = GUI.Drawn.Where(d => d.kind == "button" && d.text == "").ElementAt(index);
+            Run(string.Format("click {0:0} {1:0}", arrow.rect.center.x, arrow.rect.center.y), "wait 0.2");
+        }
+
         /// <summary>Starts the game and waits until the main menu has faded in.</summary>
         public static Session AtMenu(string dataPath = null, string screen = "1024x768")
         {
