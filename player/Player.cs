@@ -57,7 +57,13 @@ namespace GamePlayer
                     Frame();
                     break;
                 case "key":
-                    Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                    KeyCode key;
+                    if (words.Length < 2 || !Enum.TryParse(words[1], true, out key))
+                    {
+                        m_Output.WriteLine("unknown key");
+                        break;
+                    }
+                    Input.PressKey(key);
                     Frame();
                     break;
                 case "type":

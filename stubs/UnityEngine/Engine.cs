@@ -208,16 +208,16 @@ namespace UnityEngine
                 if (!mb.m_Destroyed && mb.m_Awoken) Send(mb, message, args);
         }
 
-        /// <summary>Runs one frame: pending Starts, trigger enters, Updates, coroutines, OnGUI, then a pending level load.</summary>
+        /// <summary>Runs one frame: trigger enters, pending Starts, Updates, coroutines, OnGUI, then a pending level load.</summary>
         public static void Frame()
         {
             s_Frame++;
             Time.s_Time += Time.deltaTime;
+            Physics.UpdateTriggers();
 
             List<MonoBehaviour> behaviours = new List<MonoBehaviour>(s_Behaviours);
             foreach (MonoBehaviour mb in behaviours)
                 if (Runs(mb) && !mb.m_Started) { mb.m_Started = true; Send(mb, "Start"); }
-            Physics.UpdateTriggers();
             foreach (MonoBehaviour mb in behaviours)
                 if (Runs(mb) && mb.m_Started) Send(mb, "Update");
 

@@ -92,7 +92,7 @@ namespace UnityEngine
             return found;
         }
 
-        /// <summary>Sends OnTriggerEnter to a trigger's behaviours when a rigidbody's collider starts to overlap it.</summary>
+        /// <summary>Sends OnTriggerEnter to a trigger's started behaviours when a rigidbody's collider starts to overlap it.</summary>
         internal static void UpdateTriggers()
         {
             List<SphereCollider> all = Colliders();
@@ -109,7 +109,7 @@ namespace UnityEngine
                     now.Add(pair);
                     if (s_Overlaps.Contains(pair)) continue;
                     foreach (Component c in new List<Component>(trigger.gameObject.m_Components))
-                        if (c is MonoBehaviour mb && mb.m_Awoken && mb.enabled) Engine.Send(mb, "OnTriggerEnter", other);
+                        if (c is MonoBehaviour mb && mb.m_Started && mb.enabled) Engine.Send(mb, "OnTriggerEnter", other);
                 }
             }
             s_Overlaps = now;
