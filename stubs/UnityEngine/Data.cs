@@ -236,7 +236,6 @@ namespace UnityEngine
 
         public bool isDone { get { return true; } }
         public string error { get { return m_Error; } }
-        public byte[] bytes { get { return m_Bytes; } }
 
         /// <summary>Sizes the texture from the PNG header and names it after the file; a failed load leaves it as it was.</summary>
         public void LoadImageIntoTexture(Texture2D tex)

@@ -292,7 +292,6 @@ namespace UnityEngine
         {
             if (original is Texture2D tex) return tex.Copy();
             GameObject source = original as GameObject;
-            if (source == null && original is Component comp) source = comp.gameObject;
             if (source == null) return null;
 
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -300,7 +299,7 @@ namespace UnityEngine
             GameObject root = CopyHierarchy(source, null, map, copies);
             foreach (Component c in copies) Remap(c, map);
             AwakeHierarchy(root);
-            return original is Component ? map[original] : root;
+            return root;
         }
 
         static GameObject CopyHierarchy(GameObject source, Transform parent, Dictionary<Object, Object> map, List<Component> copies)
