@@ -6,15 +6,6 @@ namespace Game.Tests
 {
     public class ComponentTests
     {
-        static Session RelaxGame(string screen = null)
-        {
-            Session s = screen == null ? Session.AtMenu() : Session.AtMenu(null, screen);
-            s.Click("Relax mode");
-            s.Click("GO!");
-            s.Run("wait 10");
-            return s;
-        }
-
         [Fact]
         public void BackgroundScalesSwapsItsMenuTextureAndShowsTheIPhonePlaneOnlyAtThreeByTwo()
         {
@@ -36,7 +27,7 @@ namespace Game.Tests
             table.Hide();
             Assert.False(table.mPlaneiPhone.renderer.enabled);
 
-            RelaxGame();
+            Session.RelaxGame();
             table = Session.Find<Background>();
             Assert.False(table.mPlaneiPhone.renderer.enabled);
             Assert.True(table.renderer.enabled);
@@ -73,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void BallIndicatorFollowsItsBallFadesInPulsesAndFadesOut()
         {
-            Session s = RelaxGame();
+            Session s = Session.RelaxGame();
             Ball ball = Session.Find<Ball>();
             GameObject marker = new GameObject("Marker");
             marker.transform.parent = ball.transform;
@@ -105,7 +96,7 @@ namespace Game.Tests
         [Fact]
         public void TutorialArrow3DSitsWhereAScreenRayHitsOrOnItsTarget()
         {
-            Session s = RelaxGame();
+            Session s = Session.RelaxGame();
             GameObject arrowObject = new GameObject("Arrow");
             GameObject plane = new GameObject("TutorialArrowPlane");
             plane.transform.parent = arrowObject.transform;

@@ -25,11 +25,6 @@ namespace Game.Tests
             s.Run(string.Format("click {0} {1}", 253 + 172 * (slot % 4), 230 + 166 * (slot / 4)), "wait 1.5");
         }
 
-        static string Tile(Session s, int slot)
-        {
-            return string.Join("\n", s.Screen().Split('\n').Where(l => l.Contains("\"Level " + (slot + 1) + "\"")));
-        }
-
         [Fact]
         public void FirstLevelIsTheTutorialAndEndsInResultsThenTheNextLevelPlays()
         {

@@ -6,20 +6,6 @@ namespace Game.Tests
 {
     public class RelaxTests
     {
-        /// <summary>Relax setup through the columns' DOWN buttons (drawn balls, ball look, moves, music, rings), then GO.</summary>
-        static Session RelaxGame(int ringsDown = 0, int ballsDown = 0, int movesDown = 0)
-        {
-            Session s = Session.AtMenu();
-            s.Click("Relax mode");
-            for (int i = 0; i < ringsDown; i++) s.Click("DOWN", 4);
-            for (int i = 0; i < ballsDown; i++) s.Click("DOWN", 0);
-            for (int i = 0; i < movesDown; i++) s.Click("DOWN", 2);
-            s.Click("GO!");
-            s.Run("wait 10");
-            Assert.Equal("ESTATE_PLAYING", Session.State());
-            return s;
-        }
-
         /// <summary>Every ball back where the scene put it, in order.</summary>
         static bool Solved()
         {
@@ -38,7 +24,7 @@ namespace Game.Tests
         [InlineData(4, 3, "Level_20_3")]
         public void RelaxGameIsWonByDraggingTheRingsBack(int ringsDown, int ballsDown, string scene)
         {
-            Session s = RelaxGame(ringsDown, ballsDown);
+            Session s = Session.RelaxGame(ringsDown, ballsDown);
             Assert.Equal(scene, Application.loadedLevelName);
             Assert.False(Solved());
             s.SolveByDragging();
@@ -92,7 +78,7 @@ namespace Game.Tests
         [Fact]
         public void UndoTurnsTheLastMoveBackAndCostsPoints()
         {
-            Session s = RelaxGame();
+            Session s = Session.RelaxGame();
             GameplayManager game = Session.Find<GameplayManager>();
             var scramble = Session.Scramble();
             s.DragRing(scramble[1].ring, scramble[1].angle + 5);
@@ -112,7 +98,7 @@ namespace Game.Tests
         [Fact]
         public void MovesPastTheScrambleLengthCostPoints()
         {
-            Session s = RelaxGame();
+            Session s = Session.RelaxGame();
             GameplayManager game = Session.Find<GameplayManager>();
             int ring = Session.Scramble()[1].ring;
             float slot = 36;
@@ -128,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void SolvePlaysTheSolutionBack()
         {
-            Session s = RelaxGame();
+            Session s = Session.RelaxGame();
             s.Click("SOLVE");
             Assert.Equal("ESTATE_RESOLVING", Session.State());
             s.Run("wait 10");
@@ -142,7 +128,7 @@ namespace Game.Tests
         [Fact]
         public void NewMakesAnotherScrambleAndRestartReplaysTheSame()
         {
-            Session s = RelaxGame();
+            Session s = Session.RelaxGame();
             GameplayManager game = Session.Find<GameplayManager>();
             var first = Session.Scramble();
             object firstArray = Session.Field(game, "m_SolutionMovements");
@@ -164,7 +150,7 @@ namespace Game.Tests
         [Fact]
         public void HelpShowsTheOverlayAndHomeGoesBackToTheSetup()
         {
-            Session s = RelaxGame();
+            Session s = Session.RelaxGame();
             s.Click("HELP");
             Assert.NotNull(Session.Drawn("label", "Drag a ring to turn it. The balls on the crossings move with the ring you turn."));
             s.Run("click 500 300", "wait 1");

@@ -12,11 +12,7 @@ namespace Game.Tests
     {
         static GameplayManager Level(int ringsDown)
         {
-            Session s = Session.AtMenu();
-            s.Click("Relax mode");
-            for (int i = 0; i < ringsDown; i++) s.Click("DOWN", 4);
-            s.Click("GO!");
-            s.Run("wait 10");
+            Session.RelaxGame(ringsDown);
             return Session.Find<GameplayManager>();
         }
 

@@ -135,6 +135,23 @@ namespace Game.Tests
 
         public static string State() { return Field(Find<GameplayManager>(), "m_eGameState").ToString(); }
 
+        /// <summary>
+        /// A relax game from the main menu, set up through the columns' DOWN buttons (drawn balls, ball
+        /// look, moves, music, rings), once the scramble has played in.
+        /// </summary>
+        public static Session RelaxGame(int ringsDown = 0, int ballsDown = 0, int movesDown = 0)
+        {
+            Session s = AtMenu();
+            s.Click("Relax mode");
+            for (int i = 0; i < ringsDown; i++) s.Click("DOWN", 4);
+            for (int i = 0; i < ballsDown; i++) s.Click("DOWN", 0);
+            for (int i = 0; i < movesDown; i++) s.Click("DOWN", 2);
+            s.Click("GO!");
+            s.Run("wait 10");
+            Assert.Equal("ESTATE_PLAYING", State());
+            return s;
+        }
+
         public void AssertNoExceptions()
         {
             Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));

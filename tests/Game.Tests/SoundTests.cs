@@ -52,10 +52,7 @@ namespace Game.Tests
         [Fact]
         public void BallTurningIntoAnIntersectionPlaysABallSound()
         {
-            Session s = Session.AtMenu();
-            s.Click("Relax mode");
-            s.Click("GO!");
-            s.Run("wait 10");
+            Session s = Session.RelaxGame();
             string line = null;
             s.DragRing(0, 36, () => line = line ?? s.Screen().Split('\n').FirstOrDefault(l => l.StartsWith("sound \"BallSound")));
             Assert.NotNull(line);
