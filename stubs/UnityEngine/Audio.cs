@@ -37,8 +37,6 @@ namespace UnityEngine
             get { return m_Clip != null && m_StartTime >= 0 && (loop || Elapsed < m_Clip.length); }
         }
 
-        public float time { get { return m_StartTime >= 0 ? Elapsed : 0; } }
-
         public void Play()
         {
             if (m_Clip == null) return;

@@ -188,7 +188,6 @@ namespace UnityEngine
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 
         public T GetComponent<T>() where T : Component { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 
         public Renderer renderer { get { return m_GameObject.renderer; } }
         public Camera camera { get { return m_GameObject.camera; } }

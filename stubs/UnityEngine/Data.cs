@@ -145,7 +145,6 @@ namespace UnityEngine
         static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
 
         public static void DeleteAll() { s_Values.Clear(); }
-        public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
 
         public static void SetInt(string key, int value) { s_Values[key] = value; }
         public static void SetFloat(string key, float value) { s_Values[key] = value; }
@@ -153,7 +152,6 @@ namespace UnityEngine
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return s_Values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0); }
         public static float GetFloat(string key, float defaultValue) { object v; return s_Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue) { object v; return s_Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
@@ -184,13 +182,11 @@ namespace UnityEngine
     /// <summary>Reads Resources/ beside the program: .xml, .txt and .bytes as TextAsset, .wav as AudioClip.</summary>
     public static class Resources
     {
-        public static string RootPath { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
-
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            string basePath = Path.Combine(RootPath, path);
+            string basePath = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string name = Path.GetFileName(path);
             foreach (string ext in new[] { ".xml", ".txt", ".bytes", ".wav" })
             {

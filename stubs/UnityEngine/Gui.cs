@@ -19,7 +19,6 @@ namespace UnityEngine
 
     public class GUIStyle
     {
-        public string name = string.Empty;
         public TextAnchor alignment = TextAnchor.UpperLeft;
         public GUIStyleState normal = new GUIStyleState();
         public int fontSize = 16;
@@ -43,7 +42,7 @@ namespace UnityEngine
         public GUIStyle GetStyle(string styleName)
         {
             GUIStyle s;
-            if (!m_Styles.TryGetValue(styleName, out s)) m_Styles[styleName] = s = new GUIStyle { name = styleName };
+            if (!m_Styles.TryGetValue(styleName, out s)) m_Styles[styleName] = s = new GUIStyle();
             return s;
         }
 

@@ -1,82 +1,72 @@
 // Stand-in for the Unity engine: maths types (vectors, quaternions, matrices, colours, rects, rays, random).
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
-    // 2D vector with float components.
+    /// <summary>2D vector with float components.</summary>
     public struct Vector2
     {
         public float x, y;
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-        public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
+        public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 
-        public float sqrMagnitude => x * x + y * y;
-        public float magnitude => MathF.Sqrt(x * x + y * y);
+        public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
+        public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
 
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
+        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-
-        public override string ToString() =>
-            string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
+        }
     }
 
-    // 3D vector with float components; == is approximate, Equals is exact (as in Unity).
-    public struct Vector3 : IEquatable<Vector3>
+    /// <summary>3D vector with float components.</summary>
+    public struct Vector3
     {
         public float x, y, z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
-        public static Vector3 zero => new Vector3(0f, 0f, 0f);
-        public static Vector3 one => new Vector3(1f, 1f, 1f);
-        public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
-        public static Vector3 up => new Vector3(0f, 1f, 0f);
-        public static Vector3 down => new Vector3(0f, -1f, 0f);
-        public static Vector3 right => new Vector3(1f, 0f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
+        public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+        public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+        public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
+        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 
-        public float sqrMagnitude => x * x + y * y + z * z;
-        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
+        public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+        public float magnitude { get { return MathF.Sqrt(x * x + y * y + z * z); } }
         public Vector3 normalized
         {
             get { float m = magnitude; return m > 1e-5f ? this / m : zero; }
         }
 
-        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
-        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-        // Unity: equal when the distance is below 1e-5, i.e. squared distance below 1e-10.
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+        public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+        public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+        public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+        public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+        public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 
-        public bool Equals(Vector3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
-        public override bool Equals(object other) => other is Vector3 v && Equals(v);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
+        public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-        public static Vector3 Cross(Vector3 a, Vector3 b) =>
-            new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+        public static Vector3 Cross(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+        }
+
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
             t = Mathf.Clamp01(t);
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
+
         public static float Angle(Vector3 from, Vector3 to)
         {
             float denominator = MathF.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
@@ -84,31 +74,35 @@ namespace UnityEngine
             float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
             return MathF.Acos(dot) * Mathf.Rad2Deg;
         }
-        // Old (obsolete in Unity) API: the angle in radians.
-        public static float AngleBetween(Vector3 from, Vector3 to) => Angle(from, to) * Mathf.Deg2Rad;
 
-        public override string ToString() =>
-            string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+        /// <summary>Old (obsolete in Unity) API: the angle in radians.</summary>
+        public static float AngleBetween(Vector3 from, Vector3 to) { return Angle(from, to) * Mathf.Deg2Rad; }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+        }
     }
 
-    // Rotation quaternion (x, y, z, w); Euler angles use Unity's Z, then X, then Y order.
+    /// <summary>Rotation quaternion (x, y, z, w); Euler angles use Unity's Z, then X, then Y order.</summary>
     public struct Quaternion
     {
         public float x, y, z, w;
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-        public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
+        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
         public static Quaternion Euler(float x, float y, float z)
         {
             float hx = x * Mathf.Deg2Rad * 0.5f, hy = y * Mathf.Deg2Rad * 0.5f, hz = z * Mathf.Deg2Rad * 0.5f;
-            var qx = new Quaternion(MathF.Sin(hx), 0f, 0f, MathF.Cos(hx));
-            var qy = new Quaternion(0f, MathF.Sin(hy), 0f, MathF.Cos(hy));
-            var qz = new Quaternion(0f, 0f, MathF.Sin(hz), MathF.Cos(hz));
+            Quaternion qx = new Quaternion(MathF.Sin(hx), 0f, 0f, MathF.Cos(hx));
+            Quaternion qy = new Quaternion(0f, MathF.Sin(hy), 0f, MathF.Cos(hy));
+            Quaternion qz = new Quaternion(0f, 0f, MathF.Sin(hz), MathF.Cos(hz));
             return qy * qx * qz;
         }
-        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
+
+        public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
@@ -125,16 +119,19 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
-            a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-            a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-            a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-            a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+        public static Quaternion operator *(Quaternion a, Quaternion b)
+        {
+            return new Quaternion(
+                a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+                a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+                a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+                a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+        }
 
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
             // v' = v + 2w(u x v) + 2u x (u x v)
-            var u = new Vector3(q.x, q.y, q.z);
+            Vector3 u = new Vector3(q.x, q.y, q.z);
             Vector3 t = Vector3.Cross(u, v) * 2f;
             return v + t * q.w + Vector3.Cross(u, t);
         }
@@ -164,21 +161,22 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
             }
-            set { this = Euler(value); }
         }
 
-        private static float Wrap360(float a)
+        static float Wrap360(float a)
         {
             a %= 360f;
             if (a < 0f) a += 360f;
             return a >= 360f ? 0f : a;
         }
 
-        public override string ToString() =>
-            string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+        }
     }
 
-    // 4x4 matrix, fields mRC (row, column), column vectors (points are multiplied on the right).
+    /// <summary>4x4 matrix, fields mRC (row, column), column vectors (points are multiplied on the right).</summary>
     public struct Matrix4x4
     {
         public float m00, m01, m02, m03;
@@ -212,7 +210,7 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+        public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -228,41 +226,29 @@ namespace UnityEngine
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
-            var r = new Matrix4x4();
+            Matrix4x4 r = new Matrix4x4();
             for (int i = 0; i < 4; i++)
                 for (int j = 0; j < 4; j++)
                     r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
             return r;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
+        public Vector3 MultiplyPoint3x4(Vector3 p)
         {
-            float px = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float py = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float pz = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float pw = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            pw = 1f / pw;
-            return new Vector3(px * pw, py * pw, pz * pw);
+            return new Vector3(
+                m00 * p.x + m01 * p.y + m02 * p.z + m03,
+                m10 * p.x + m11 * p.y + m12 * p.z + m13,
+                m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
-            m00 * p.x + m01 * p.y + m02 * p.z + m03,
-            m10 * p.x + m11 * p.y + m12 * p.z + m13,
-            m20 * p.x + m21 * p.y + m22 * p.z + m23);
-
-        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-            m00 * v.x + m01 * v.y + m02 * v.z,
-            m10 * v.x + m11 * v.y + m12 * v.z,
-            m20 * v.x + m21 * v.y + m22 * v.z);
-
-        // General inverse by cofactors; the zero matrix when singular (as in Unity).
+        /// <summary>General inverse by cofactors; the zero matrix when singular (as in Unity).</summary>
         public Matrix4x4 inverse
         {
             get
             {
-                var m = new float[16];
+                float[] m = new float[16];
                 for (int i = 0; i < 16; i++) m[i] = this[i / 4, i % 4];
-                var inv = new float[16];
+                float[] inv = new float[16];
                 inv[0] = m[5] * m[10] * m[15] - m[5] * m[11] * m[14] - m[9] * m[6] * m[15] + m[9] * m[7] * m[14] + m[13] * m[6] * m[11] - m[13] * m[7] * m[10];
                 inv[4] = -m[4] * m[10] * m[15] + m[4] * m[11] * m[14] + m[8] * m[6] * m[15] - m[8] * m[7] * m[14] - m[12] * m[6] * m[11] + m[12] * m[7] * m[10];
                 inv[8] = m[4] * m[9] * m[15] - m[4] * m[11] * m[13] - m[8] * m[5] * m[15] + m[8] * m[7] * m[13] + m[12] * m[5] * m[11] - m[12] * m[7] * m[9];
@@ -280,7 +266,7 @@ namespace UnityEngine
                 inv[11] = -m[0] * m[5] * m[11] + m[0] * m[7] * m[9] + m[4] * m[1] * m[11] - m[4] * m[3] * m[9] - m[8] * m[1] * m[7] + m[8] * m[3] * m[5];
                 inv[15] = m[0] * m[5] * m[10] - m[0] * m[6] * m[9] - m[4] * m[1] * m[10] + m[4] * m[2] * m[9] + m[8] * m[1] * m[6] - m[8] * m[2] * m[5];
                 float det = m[0] * inv[0] + m[1] * inv[4] + m[2] * inv[8] + m[3] * inv[12];
-                var r = new Matrix4x4();
+                Matrix4x4 r = new Matrix4x4();
                 if (det == 0f || float.IsNaN(det)) return r;
                 float invDet = 1f / det;
                 for (int i = 0; i < 16; i++) r[i / 4, i % 4] = inv[i] * invDet;
@@ -289,122 +275,102 @@ namespace UnityEngine
         }
     }
 
-    // Float maths helpers with Unity's semantics.
+    /// <summary>Float maths helpers with Unity's semantics.</summary>
     public static class Mathf
     {
         public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
         public const float Epsilon = float.Epsilon;
-        public const float Infinity = float.PositiveInfinity;
 
-        public static float Abs(float f) => MathF.Abs(f);
-        public static int Abs(int value) => Math.Abs(value);
-        public static float Min(float a, float b) => a < b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
-        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-        public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
-        public static float Sign(float f) => f >= 0f ? 1f : -1f;
-        public static int RoundToInt(float f) => (int)MathF.Round(f);
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
-        public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
-        public static float Floor(float f) => MathF.Floor(f);
-        public static float Ceil(float f) => MathF.Ceiling(f);
-        public static float Round(float f) => MathF.Round(f);
-        public static bool Approximately(float a, float b) =>
-            Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float Sin(float f) => MathF.Sin(f);
-        public static float Cos(float f) => MathF.Cos(f);
-        public static float Tan(float f) => MathF.Tan(f);
-        public static float Sqrt(float f) => MathF.Sqrt(f);
-        public static float Acos(float f) => MathF.Acos(f);
-        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
-        public static float Pow(float f, float p) => MathF.Pow(f, p);
+        public static float Abs(float f) { return MathF.Abs(f); }
+        public static int Abs(int value) { return Math.Abs(value); }
+        public static float Min(float a, float b) { return a < b ? a : b; }
+        public static int Min(int a, int b) { return a < b ? a : b; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
+        public static int Max(int a, int b) { return a > b ? a : b; }
+        public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+        public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
+        public static float Clamp01(float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
+        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+        public static int RoundToInt(float f) { return (int)MathF.Round(f); }
+        public static int FloorToInt(float f) { return (int)MathF.Floor(f); }
+        public static float Floor(float f) { return MathF.Floor(f); }
+
+        public static bool Approximately(float a, float b)
+        {
+            return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+        }
+
+        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+        public static float Sin(float f) { return MathF.Sin(f); }
+        public static float Cos(float f) { return MathF.Cos(f); }
+        public static float Tan(float f) { return MathF.Tan(f); }
+        public static float Sqrt(float f) { return MathF.Sqrt(f); }
     }
 
-    // RGBA colour with float components in 0..1.
-    public struct Color : IEquatable<Color>
+    /// <summary>RGBA colour with float components in 0..1.</summary>
+    public struct Color
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
-        public static Color black => new Color(0f, 0f, 0f, 1f);
-        public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-        public static Color red => new Color(1f, 0f, 0f, 1f);
-        public static Color green => new Color(0f, 1f, 0f, 1f);
-        public static Color blue => new Color(0f, 0f, 1f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
-        public static bool operator ==(Color x, Color y) => x.Equals(y);
-        public static bool operator !=(Color x, Color y) => !x.Equals(y);
-        public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
-        public override bool Equals(object other) => other is Color c && Equals(c);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-
-        public override string ToString() =>
-            string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+        }
     }
 
-    // Axis-aligned 2D rectangle: position (x, y) of the minimum corner plus size.
+    /// <summary>Axis-aligned 2D rectangle: position (x, y) of the minimum corner plus size.</summary>
     public struct Rect
     {
-        private float m_X, m_Y, m_Width, m_Height;
+        float m_X, m_Y, m_Width, m_Height;
 
         public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
 
-        public float x { get => m_X; set => m_X = value; }
-        public float y { get => m_Y; set => m_Y = value; }
-        public float width { get => m_Width; set => m_Width = value; }
-        public float height { get => m_Height; set => m_Height = value; }
-        public float xMin => m_X;
-        public float yMin => m_Y;
-        public float xMax => m_X + m_Width;
-        public float yMax => m_Y + m_Height;
-        public Vector2 center => new Vector2(m_X + m_Width / 2f, m_Y + m_Height / 2f);
+        public float x { get { return m_X; } set { m_X = value; } }
+        public float y { get { return m_Y; } set { m_Y = value; } }
+        public float width { get { return m_Width; } set { m_Width = value; } }
+        public float height { get { return m_Height; } set { m_Height = value; } }
+        public float xMin { get { return m_X; } }
+        public float yMin { get { return m_Y; } }
+        public float xMax { get { return m_X + m_Width; } }
+        public float yMax { get { return m_Y + m_Height; } }
 
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        public bool Contains(Vector3 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
+        public bool Contains(Vector3 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
 
-        public override string ToString() =>
-            string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+        }
     }
 
-    // Half-line from origin along a normalized direction.
+    /// <summary>Half-line from origin along a normalized direction.</summary>
     public struct Ray
     {
-        private Vector3 m_Origin, m_Direction;
+        readonly Vector3 m_Origin, m_Direction;
 
         public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+        public Vector3 origin { get { return m_Origin; } }
+        public Vector3 direction { get { return m_Direction; } }
     }
 
-    // UnityEngine.Random: static pseudo-random source backed by one System.Random.
+    /// <summary>UnityEngine.Random: static pseudo-random source backed by one System.Random.</summary>
     public static class Random
     {
-        private static System.Random s_Rng = new System.Random();
-        private static int s_Seed;
+        static readonly System.Random s_Rng = new System.Random();
 
-        public static int seed
-        {
-            get => s_Seed;
-            set { s_Seed = value; s_Rng = new System.Random(value); }
-        }
+        /// <summary>Inclusive [0, 1]: System.Random.Next() yields 0..int.MaxValue-1.</summary>
+        public static float value { get { return (float)(s_Rng.Next() / (double)(int.MaxValue - 1)); } }
 
-        // Inclusive [0, 1]: System.Random.Next() yields 0..int.MaxValue-1.
-        public static float value => (float)(s_Rng.Next() / (double)(int.MaxValue - 1));
-
-        public static int Range(int min, int max) => max <= min ? min : s_Rng.Next(min, max);
-        public static float Range(float min, float max) => min + (max - min) * value;
+        public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }
+        public static float Range(float min, float max) { return min + (max - min) * value; }
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled = true;
         public bool isTrigger;
     }
 
@@ -26,7 +25,7 @@ namespace UnityEngine
             }
         }
 
-        internal bool Live { get { return enabled && !m_Destroyed && gameObject.activeInHierarchy && !gameObject.m_IsPrefab; } }
+        internal bool Live { get { return !m_Destroyed && gameObject.activeInHierarchy && !gameObject.m_IsPrefab; } }
     }
 
     public class Rigidbody : Component

@@ -165,13 +165,12 @@ namespace UnityEngine
             set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
         }
 
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); m_Instanced = false; } }
+        public Material[] sharedMaterials { set { m_Materials = (Material[])value.Clone(); m_Instanced = false; } }
 
         /// <summary>The first use copies the shared materials, so changes stay on this renderer.</summary>
         public Material material
         {
             get { Instance(); return sharedMaterial; }
-            set { sharedMaterial = value; m_Instanced = true; }
         }
 
         public Material[] materials { get { Instance(); return (Material[])m_Materials.Clone(); } }
@@ -281,9 +280,7 @@ namespace UnityEngine
 
     public class AnimationState
     {
-        public string name;
         public float speed = 1;
-        public AnimationClip clip;
     }
 
     /// <summary>Play() runs the default clip for its length over its speed; no pose is animated.</summary>
@@ -297,7 +294,7 @@ namespace UnityEngine
         public AnimationClip clip
         {
             get { return m_Clip; }
-            set { m_Clip = value; if (value != null && !m_States.ContainsKey(value.name)) m_States[value.name] = new AnimationState { name = value.name, clip = value }; }
+            set { m_Clip = value; if (value != null && !m_States.ContainsKey(value.name)) m_States[value.name] = new AnimationState(); }
         }
 
         public AnimationState this[string name]

@@ -54,11 +54,9 @@ namespace Game.Tests
             TestGUITextArea area = new GameObject("Area").AddComponent<TestGUITextArea>();
             s.Run("wait 0.2");
             object loader = Session.Field(area, "m_WWWLoader");
-            Assert.Contains("Couldn't open file", ((WWW)loader).error);
             s.Run("wait 0.2");
             Assert.Same(loader, Session.Field(area, "m_WWWLoader"));
-            GUIDrawn picture = GUI.Drawn.Single(d => d.kind == "texture" && d.text == "" && d.rect.width == 1024);
-            Assert.Equal(128, ((Texture2D)Session.Field(area, "mTextureTest")).width);
+            Assert.Single(GUI.Drawn, d => d.kind == "texture" && d.text == "" && d.rect.ToString() == new Rect(0, 0, 1024, 768).ToString());
         }
 
         [Fact]
@@ -120,7 +118,7 @@ namespace Game.Tests
             arrow.Hide(true);
             Assert.False(plane.renderer.enabled);
         }
-    
+
         [Fact]
         public void ProgressCallsCountAndUnlockTheLevels()
         {

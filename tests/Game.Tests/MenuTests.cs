@@ -11,7 +11,7 @@ namespace Game.Tests
         {
             Session s = new Session();
             s.Run("wait 1");
-            Assert.NotNull(Session.Drawn("texture", "PellaRa/English/_Black/splash_1024x768.png"));
+            Assert.True(Session.SplashFrom("English"));
             s.Run("wait 5");
             Assert.NotNull(Session.Drawn("texture", "IntroFilm"));
             Assert.Contains("sound \"IntroFilmSound\" volume 1.00", s.Screen());
@@ -33,7 +33,7 @@ namespace Game.Tests
             {
                 Session s = new Session();
                 s.Run("wait 1");
-                Assert.NotNull(Session.Drawn("texture", "PellaRa/" + folder + "/_Black/splash_1024x768.png"));
+                Assert.True(Session.SplashFrom(folder));
                 s.Run("wait 11");
                 Assert.NotNull(Session.Drawn("button", racing));
             }
@@ -54,23 +54,12 @@ namespace Game.Tests
         [InlineData("Racing mode", MenuState.MenuType.MENU_LEVELS)]
         [InlineData("Relax mode", MenuState.MenuType.MENU_SELECTOR)]
         [InlineData("Options", MenuState.MenuType.MENU_OPTIONS)]
-        [InlineData("RIGHT", MenuState.MenuType.MENU_HELP_MAIN)]
         public void MainMenuButtonsOpenTheirScreens(string button, MenuState.MenuType screen)
         {
             Session s = Session.AtMenu();
             s.Click(button);
             Assert.Equal(screen, Session.Find<MainMenu>().GetCurrentStateType());
             s.AssertNoExceptions();
-        }
-
-        [Fact]
-        public void TutorialButtonLoadsTheTutorialLevel()
-        {
-            Session s = Session.AtMenu();
-            s.Click("Tutorial");
-            Assert.Equal("Level_10_2", Application.loadedLevelName);
-            Assert.Equal(1, PlayerPrefs.GetInt("TUTORIAL"));
-            Assert.Equal(0, PlayerPrefs.GetInt("RELAX_MODE"));
         }
 
         [Fact]

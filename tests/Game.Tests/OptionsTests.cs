@@ -26,6 +26,7 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("0LANGUAGE"));
             Assert.NotNull(Session.Drawn("label", "Idioma"));
             Assert.NotNull(Session.Drawn("texture", "SloganSmall1"));
+            Assert.Equal("LTXT_NO_SUCH_TEXT", Session.Find<LocalizationManager>().Localize("LTXT_NO_SUCH_TEXT"));
             s.Arrow(Language);
             s.Arrow(Language);
             Assert.Equal(2, PlayerPrefs.GetInt("0LANGUAGE"));
@@ -73,7 +74,8 @@ namespace Game.Tests
         {
             Session s = Options();
             GUIDrawn area = Session.Drawn("textarea", "PLAYER 1");
-            s.Run(string.Format("click {0:0} {1:0}", area.rect.center.x, area.rect.center.y), "type  the great one", "wait 0.1");
+            s.ClickCentre(area.rect);
+            s.Run("type  the great one", "wait 0.1");
             Assert.Equal("PLAYER 1 t", PlayerPrefs.GetString("0NICK"));
             for (int i = 0; i < 10; i++) s.Run("key Backspace");
             s.Run("wait 0.1");
@@ -108,8 +110,7 @@ namespace Game.Tests
         public void CreditsScrollUpAndReturnToOptions()
         {
             Session s = Options();
-            File.Delete(s.ProfileFile);
-            File.Create(s.ProfileFile).Close();
+            File.WriteAllBytes(s.ProfileFile, new byte[0]);
             s.Click("Credits");
             Assert.True(new FileInfo(s.ProfileFile).Length > 0);
             Assert.Equal(MenuState.MenuType.MENU_CREDITS, Session.Find<MainMenu>().GetCurrentStateType());

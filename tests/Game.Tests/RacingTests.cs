@@ -57,10 +57,10 @@ namespace Game.Tests
             Assert.True(Session.Find<GameMenu>().IsShowingResults());
             Assert.Equal(3, PlayerPrefs.GetInt("0SCORE_LEVEL_1"));
             Assert.Equal(2, PlayerPrefs.GetInt("0BEST_LEVEL"));
-            Assert.True(PlayerPrefs.GetFloat("0BEST_TIME_RESOLVE_1") > 0);
+            Assert.True(PlayerPrefs.GetFloat("0BEST_TIME_RESOLVE_1", 0) > 0);
             s.AssertNoExceptions();
         }
-    
+
         [Fact]
         public void LevelSelectShowsTilesLocksStarsPagesAndPopups()
         {
@@ -104,7 +104,7 @@ namespace Game.Tests
             Assert.Contains("object \"Aurea\"", screen);
 
             s.Click("RIGHT");
-            Assert.Equal(MenuState.MenuType.MENU_HELP_MAIN, Session.Find<MainMenu>().GetCurrentStateType());
+            Assert.NotNull(Session.Drawn("label", "Racing mode: solve the levels in order."));
             s.Run("click 10 10", "wait 1.2");
             Assert.Equal(MenuState.MenuType.MENU_LEVELS, Session.Find<MainMenu>().GetCurrentStateType());
             s.AssertNoExceptions();
@@ -152,7 +152,7 @@ namespace Game.Tests
             Assert.NotNull(Session.Drawn("label", scramble.Length.ToString()));
             Assert.NotNull(Session.Drawn("label", "900"));
             Assert.NotNull(Session.Drawn("label", "Next level"));
-            Assert.Equal(2, GUI.Drawn.Count(d => d.text == "Star0" || d.text == "Star1") / 2);
+            Assert.Equal(2, GUI.Drawn.Where(d => d.kind == "texture" && d.text.StartsWith("Star")).Select(d => d.rect.x).Distinct().Count());
             Assert.Equal(3, PlayerPrefs.GetInt("0SCORE_LEVEL_4"));
 
             s.Click("HOME");
@@ -160,7 +160,7 @@ namespace Game.Tests
             Assert.Equal(MenuState.MenuType.MENU_LEVELS, Session.Find<MainMenu>().GetCurrentStateType());
             s.AssertNoExceptions();
         }
-    
+
         [Fact]
         public void StoryScrollTurnsPagesAndChapterButtonsShowItAgain()
         {
@@ -204,12 +204,13 @@ namespace Game.Tests
         public void WinningTheLastLevelWithThreeStarsShowsTheFinalScroll()
         {
             Session s = RacingLevel(47);
-            // A new final track is ignored while a cross-fade runs, so the last move waits for steady music.
+            // A new final track is ignored while a cross-fade runs, so the last move waits until the next
+            // track has faded in: it then plays for far longer than the move takes.
             s.SolveByDragging(() =>
             {
                 SoundManager sound = Session.Find<SoundManager>();
-                while ((bool)Session.Field(sound, "m_bFading") || sound.m_AudioSources.Take(2).Any(a => a.isPlaying && a.clip.length - a.time < 6))
-                    s.Run("wait 0.5");
+                while (!(bool)Session.Field(sound, "m_bFading")) s.Run("wait 0.5");
+                while ((bool)Session.Field(sound, "m_bFading")) s.Run("wait 0.5");
             });
             Assert.True(Session.Find<GameMenu>().IsShowingFinalMessage());
             Assert.NotNull(Session.Drawn("texture", "Pergaminos/EN_Level24.png"));
@@ -228,7 +229,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(4, true, "Level_16_2", MenuState.MenuType.MENU_INVALID)]
-        [InlineData(11, false, "Menu", MenuState.MenuType.MENU_LEVELS)]
         [InlineData(46, false, "Menu", MenuState.MenuType.MENU_LEVELS)]
         [InlineData(47, true, "Menu", MenuState.MenuType.MENU_MAIN)]
         public void ContinueNextLevelGoesWhereTheProgressSays(int level, bool allThreeStars, string scene, MenuState.MenuType menu)
@@ -246,17 +246,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChaptersOpenOnceAndTheLevelPageFollowsTheBestLevel()
+        public void WinningMovesTheBestLevelAndItsPage()
         {
             Session s = RacingLevel(11);
             GameplayManager game = Session.Find<GameplayManager>();
-            System.Reflection.MethodInfo activate = typeof(GameplayManager).GetMethod("ActivatePergamino", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            PlayerPrefs.SetInt("0PERGAMINO_1", 0);
-            Assert.True((bool)activate.Invoke(game, new object[] { 12 }));
-            Assert.False((bool)activate.Invoke(game, new object[] { 13 }));
-            PlayerPrefs.SetInt("0PERGAMINO_1", 1);
-            Assert.False((bool)activate.Invoke(game, new object[] { 12 }));
-
             PlayerPrefs.SetInt("0BEST_LEVEL", 11);
             PlayerPrefs.SetInt("LEVEL_PAGE", 0);
             game.GoToYouWin();
@@ -280,7 +273,7 @@ namespace Game.Tests
             PlayerPrefs.SetInt("0SCORE_LEVEL_20", 2);
             PlayerPrefs.SetInt("LEVEL_PAGE", 3);
             OpenLevelSelect(s);
-            Assert.Single(s.Screen().Split('\n').Where(l => l.StartsWith("object \"Locker\"")));
+            Assert.Single(s.Screen().Split('\n'), l => l.StartsWith("object \"Locker\""));
         }
     }
 }

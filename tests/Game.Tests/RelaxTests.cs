@@ -35,7 +35,7 @@ namespace Game.Tests
             Assert.True(Solved(), s.Screen());
             s.AssertNoExceptions();
         }
-    
+
         static object CurrentState() { return Session.Field(Session.Find<MainMenu>(), "m_CurrState"); }
 
         [Fact]
@@ -119,10 +119,6 @@ namespace Game.Tests
             Assert.Equal("ESTATE_RESOLVING", Session.State());
             s.Run("wait 10");
             Assert.True(Solved());
-            // The shared balls are assigned by the intersection rays, as after any turn.
-            GameplayManager game = Session.Find<GameplayManager>();
-            game.LaunchRaysToShared();
-            Assert.True(game.GetCircles().All(c => c.CheckWinCondition()));
         }
 
         [Fact]

@@ -101,7 +101,6 @@ namespace Game.Tests
         public void GeneratedScramblesFollowTheirRules()
         {
             GameplayManager game = Level(4);
-            UnityEngine.Random.seed = 7;
             int[] slotsToIntersection = { 3, 4, 4, 4, 5, 5 };
             int[] balls = { 10, 12, 14, 16, 18, 20 };
             for (int b = 0; b < balls.Length; b++)

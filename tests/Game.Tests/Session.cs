@@ -29,8 +29,15 @@ namespace Game.Tests
             return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "app", "Data");
         }
 
-        /// <summary>Where ConfigGame keeps the profile for this data path.</summary>
-        public string ProfileFile { get { return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(DataPath)), "Documents", "ChallenBall", "profile.txt"); } }
+        /// <summary>The profile ConfigGame saved for this data path (under Documents, two folders up), or null.</summary>
+        public string ProfileFile
+        {
+            get
+            {
+                string documents = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(DataPath)), "Documents");
+                return Directory.Exists(documents) ? Directory.GetFiles(documents, "profile.txt", SearchOption.AllDirectories).FirstOrDefault() : null;
+            }
+        }
 
         public void Run(params string[] commands)
         {
@@ -51,19 +58,33 @@ namespace Game.Tests
             return GUI.Drawn.LastOrDefault(d => d.kind == kind && d.text == text);
         }
 
+        /// <summary>The splash drawn last frame comes from this language's folder.</summary>
+        public static bool SplashFrom(string language)
+        {
+            return GUI.Drawn.Any(d => d.kind == "texture" && d.text.EndsWith("/" + language + "/_Black/splash_1024x768.png"));
+        }
+
+        /// <summary>Clicks the centre of a rect drawn last frame.</summary>
+        public void ClickCentre(Rect rect)
+        {
+            Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0:0} {1:0}", rect.x + rect.width / 2, rect.y + rect.height / 2));
+        }
+
         /// <summary>Clicks the centre of the enabled button drawn last frame with this text.</summary>
         public void Click(string text, int index = 0)
         {
             GUIDrawn button = GUI.Drawn.Where(d => d.kind == "button" && d.text == text && d.enabled).ElementAtOrDefault(index);
             Assert.True(button != null, "no button \"" + text + "\" on screen:\n" + Screen());
-            Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0:0} {1:0}", button.rect.center.x, button.rect.center.y), "wait 1.2");
+            ClickCentre(button.rect);
+            Run("wait 1.2");
         }
 
         /// <summary>Clicks the centre of the nth button drawn with no text (options arrows: left 0-5, right 6-11).</summary>
         public void Arrow(int index)
         {
             GUIDrawn arrow = GUI.Drawn.Where(d => d.kind == "button" && d.text == "").ElementAt(index);
-            Run(string.Format("click {0:0} {1:0}", arrow.rect.center.x, arrow.rect.center.y), "wait 0.2");
+            ClickCentre(arrow.rect);
+            Run("wait 0.2");
         }
 
         /// <summary>Starts the game and waits until the main menu has faded in.</summary>
@@ -91,9 +112,9 @@ namespace Game.Tests
                     ball = b.transform;
             Vector3 centre = camera.WorldToScreenPoint(circle.transform.position);
             Vector3 start = camera.WorldToScreenPoint(ball.position) - centre;
-            float radius = start.magnitude, from = Mathf.Atan2(start.y, start.x);
+            float radius = start.magnitude, from = (float)Math.Atan2(start.y, start.x);
             float sweep = degrees / (0.01f * Mathf.Rad2Deg) * Mathf.Deg2Rad;
-            int steps = Mathf.CeilToInt(Mathf.Abs(sweep) / 0.3f);
+            int steps = (int)Math.Ceiling(Mathf.Abs(sweep) / 0.3f);
             Run(Mouse("down", centre, radius, from), Mouse("move", centre, radius, from));
             for (int i = 1; i <= steps; i++)
             {

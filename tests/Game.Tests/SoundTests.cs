@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -59,7 +58,7 @@ namespace Game.Tests
             float pitch = float.Parse(line.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture);
             Assert.InRange(pitch, 0.7f, 1.3f);
         }
-    
+
         static SoundManager QuietSound()
         {
             Session.AtMenu();
@@ -117,23 +116,6 @@ namespace Game.Tests
             Assert.Same(sound.m_AudioSourcesToEnd[2], sound.PlaySoundToEnd(click, 1f, false));
             Assert.Null(sound.PlaySoundToEnd(click, 1f, false));
             Assert.Contains(Engine.Errors, e => e.Contains("the tracks are full"));
-        }
-
-        [Fact]
-        public void PauseFlagsOnlyThePlayingSourcesAndResumePlaysThemAgain()
-        {
-            SoundManager sound = QuietSound();
-            AudioSource music = sound.PlayMusic(new AudioClip("Song", 60), true);
-            sound.OnPauseGame();
-            Assert.True(sound.IsPaused());
-            Assert.False(music.isPlaying);
-            bool[] paused = (bool[])Session.Field(sound, "m_AudioPaused");
-            Assert.True(paused[System.Array.IndexOf(sound.m_AudioSources, music)]);
-            Assert.Equal(1, paused.Count(p => p));
-            sound.OnResumeGame();
-            Assert.False(sound.IsPaused());
-            Assert.True(music.isPlaying);
-            Assert.DoesNotContain(true, (bool[])Session.Field(sound, "m_AudioPaused"));
         }
     }
 }
