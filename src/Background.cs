@@ -33,7 +33,8 @@ public class Background : MonoBehaviour {
 		{
 			// The material is shared, so the swap shows on every object using it and lasts beyond
 			// this component; the old texture is kept so it can be restored.
-			m_OldTexture = renderer.sharedMaterial.GetTexture("_MainTex");
+			if( m_OldTexture == null )
+				m_OldTexture = renderer.sharedMaterial.GetTexture("_MainTex");
 			renderer.sharedMaterial.SetTexture("_MainTex", m_TextureMain);
 			m_TextureModified = true;
 		}

@@ -77,7 +77,7 @@ public class Ball : MonoBehaviour {
 		m_InitialLoc = m_eSharedLocation;
 	}
 
-	void OnDisabled() {
+	void OnDisable() {
 
 		Destroy(transform.FindChild( "selector" ).gameObject);
 	}

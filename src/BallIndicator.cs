@@ -54,7 +54,7 @@ public class BallIndicator : MonoBehaviour
 		StartVibration( true );
 	}
 	
-	void OnDisabled()
+	void OnDisable()
 	{
 		Destroy( m_Material );
 	}

@@ -75,9 +75,10 @@ public class Circle : MonoBehaviour
 		for( int i=0; i<iChildCount; ++i)
 		{
 			Transform ballTransform = transform.GetChild(i);
-			// Adds a Ball component to every child, whatever its layer, and colours it after the
-			// ring.
-			ballTransform.gameObject.AddComponent<Ball>();
+			// Adds a Ball component to every child that has none, whatever its layer, and colours
+			// it after the ring.
+			if( ballTransform.GetComponent<Ball>() == null )
+				ballTransform.gameObject.AddComponent<Ball>();
 				
 			Ball ball = ballTransform.GetComponent<Ball> ();
 			if (contains_right)
@@ -196,7 +197,7 @@ public class Circle : MonoBehaviour
 					   (ballComponent.GetShared() == Ball.ESharedLocation.SHARED_NE && ballComponent.GetBallType() != Ball.EBallType.RED) ||
 					   (ballComponent.GetShared() == Ball.ESharedLocation.SHARED_NW && ballComponent.GetBallType() != Ball.EBallType.RED) || 
 					   (ballComponent.GetShared() == Ball.ESharedLocation.SHARED_SE && ballComponent.GetBallType() != Ball.EBallType.BLUE ) ||
-					   (ballComponent.GetShared() == Ball.ESharedLocation.SHARED_SW && ballComponent.GetBallType() != Ball.EBallType.GREEN) )
+					   (ballComponent.GetShared() == Ball.ESharedLocation.SHARED_SW && ballComponent.GetBallType() != Ball.EBallType.BLUE) )
 					{
 						bMatch = false;
 						break;
@@ -449,9 +450,9 @@ public class Circle : MonoBehaviour
 			// Move inside balls
 			for( int i=0 ; i<m_BallsTransform.Count ; ++i)
 			{
-				// The angle scale matches the drag rotation so the balls spin by the same amount
-				// the ring does.
-				m_BallsTransform[i].RotateAround( m_BallsTransform[i].position - m_Transform.position, m_fAngleSign * m_fAngleCorrect * m_fDistance * Mathf.Deg2Rad );
+				// The sign and scale match the per-frame correction in Update (through RotateBalls),
+				// so the balls end up as if the correction had run to its end.
+				m_BallsTransform[i].RotateAround( m_BallsTransform[i].position - m_Transform.position, -m_fAngleSign * m_fAngleCorrect * Mathf.Deg2Rad * 2 * m_fDistance * 1.3f );
 			}
 						
 			// Correct angle

@@ -246,118 +246,124 @@ public class ConfigGame : MonoBehaviour
         if (stream != null)
         {
             BinaryWriter writer = new BinaryWriter(stream);
-
-            writer.Write(m_iSaveDataVersion);
-
-            // The file always holds exactly three profile blocks; Load reads the same fixed count.
-            for (int p = 0; p < 3; p++)
+            // The writer and the file are closed even when a write fails.
+            try
             {
-                string nickString = PlayerPrefs.GetString(p + "NICK", "#_#");
-                writer.Write(nickString);
-                writer.Flush();
+                writer.Write(m_iSaveDataVersion);
 
-                int iNumRings = PlayerPrefs.GetInt(p + "NUM_RINGS", 2);
-                writer.Write(iNumRings);
-                writer.Flush();
-
-                int iNumRingsIdx = PlayerPrefs.GetInt(p + "NUM_RINGS_IDX", 0);
-                writer.Write(iNumRingsIdx);
-                writer.Flush();
-
-                int iNumBalls = PlayerPrefs.GetInt(p + "NUM_BALLS", 10);
-                writer.Write(iNumBalls);
-                writer.Flush();
-
-                int iNumMoves = PlayerPrefs.GetInt(p + "NUM_MOVES", 3);
-                writer.Write(iNumMoves);
-                writer.Flush();
-
-                int iMusic = PlayerPrefs.GetInt(p + "MUSIC", 0);
-                writer.Write(iMusic);
-                writer.Flush();
-
-                int iBallType = PlayerPrefs.GetInt(p + "BALL_TYPE", 0);
-                writer.Write(iBallType);
-                writer.Flush();
-
-                int iHelpOn = PlayerPrefs.GetInt(p + "HELPER_ON", 1);
-                writer.Write(iHelpOn);
-                writer.Flush();
-
-                int isSoundOn = PlayerPrefs.GetInt(p + "SOUND_ON", 1);
-                writer.Write(isSoundOn);
-                writer.Flush();
-
-                int isBackground = PlayerPrefs.GetInt(p + "BACKGROUND_COLOR", 0);
-                writer.Write(isBackground);
-                writer.Flush();
-
-                // The stage count is written into each profile block so Load can read a file saved
-                // with a different number of stages.
-                int iNumLevels = GetNumLevels();
-
-                writer.Write(iNumLevels);
-                writer.Flush();
-
-                for (int i = 0; i < iNumLevels; i++)
+                // The file always holds exactly three profile blocks; Load reads the same fixed count.
+                for (int p = 0; p < 3; p++)
                 {
-                    int iScore = PlayerPrefs.GetInt(p + "SCORE_LEVEL_" + i, 0);
-                    writer.Write(iScore);
+                    string nickString = PlayerPrefs.GetString(p + "NICK", "#_#");
+                    writer.Write(nickString);
                     writer.Flush();
 
-                    float fTime = PlayerPrefs.GetFloat(p + "BEST_TIME_RESOLVE_" + i, 0);
-                    writer.Write(fTime);
+                    int iNumRings = PlayerPrefs.GetInt(p + "NUM_RINGS", 2);
+                    writer.Write(iNumRings);
+                    writer.Flush();
+
+                    int iNumRingsIdx = PlayerPrefs.GetInt(p + "NUM_RINGS_IDX", 0);
+                    writer.Write(iNumRingsIdx);
+                    writer.Flush();
+
+                    int iNumBalls = PlayerPrefs.GetInt(p + "NUM_BALLS", 10);
+                    writer.Write(iNumBalls);
+                    writer.Flush();
+
+                    int iNumMoves = PlayerPrefs.GetInt(p + "NUM_MOVES", 3);
+                    writer.Write(iNumMoves);
+                    writer.Flush();
+
+                    int iMusic = PlayerPrefs.GetInt(p + "MUSIC", 0);
+                    writer.Write(iMusic);
+                    writer.Flush();
+
+                    int iBallType = PlayerPrefs.GetInt(p + "BALL_TYPE", 0);
+                    writer.Write(iBallType);
+                    writer.Flush();
+
+                    int iHelpOn = PlayerPrefs.GetInt(p + "HELPER_ON", 1);
+                    writer.Write(iHelpOn);
+                    writer.Flush();
+
+                    int isSoundOn = PlayerPrefs.GetInt(p + "SOUND_ON", 1);
+                    writer.Write(isSoundOn);
+                    writer.Flush();
+
+                    int isBackground = PlayerPrefs.GetInt(p + "BACKGROUND_COLOR", 0);
+                    writer.Write(isBackground);
+                    writer.Flush();
+
+                    // The stage count is written into each profile block so Load can read a file saved
+                    // with a different number of stages.
+                    int iNumLevels = GetNumLevels();
+
+                    writer.Write(iNumLevels);
+                    writer.Flush();
+
+                    for (int i = 0; i < iNumLevels; i++)
+                    {
+                        int iScore = PlayerPrefs.GetInt(p + "SCORE_LEVEL_" + i, 0);
+                        writer.Write(iScore);
+                        writer.Flush();
+
+                        float fTime = PlayerPrefs.GetFloat(p + "BEST_TIME_RESOLVE_" + i, 0);
+                        writer.Write(fTime);
+                        writer.Flush();
+                    }
+
+                    int iBestLevel = PlayerPrefs.GetInt(p + "BEST_LEVEL", 0);
+                    writer.Write(iBestLevel);
+                    writer.Flush();
+
+                    int iLanguageIdx = PlayerPrefs.GetInt(p + "LANGUAGE", 100);
+                    writer.Write(iLanguageIdx);
+                    writer.Flush();
+
+                    int iShowTimer = PlayerPrefs.GetInt(p + "SHOW_TIMER", 0);
+                    writer.Write(iShowTimer);
+                    writer.Flush();
+
+                    Debug.Log("==========> Saving full screen " + PlayerPrefs.GetInt(p + "FULL_SCREEN", 1));
+                    int iFullScreen = PlayerPrefs.GetInt(p + "FULL_SCREEN", 1);
+                    writer.Write(iFullScreen);
+                    writer.Flush();
+
+                    // This loop uses <=, so it writes TOTAL_CHAPTERS + 1 values; Load reads the same
+                    // count.
+                    for (int c = 0; c <= Pergamino.TOTAL_CHAPTERS; c++)
+                    {
+                        int iPergamino = PlayerPrefs.GetInt(p + "PERGAMINO_" + c, 0);
+                        writer.Write(iPergamino);
+                        writer.Flush();
+                    }
+
+                    int iShowHelp = PlayerPrefs.GetInt(p + "SHOW_HELP", 0);
+                    writer.Write(iShowHelp);
                     writer.Flush();
                 }
 
-                int iBestLevel = PlayerPrefs.GetInt(p + "BEST_LEVEL", 0);
-                writer.Write(iBestLevel);
+                // These last three values are global and follow all three profile blocks.
+                int iFinalFBMessage = PlayerPrefs.GetInt("FINAL_FB_MESSAGE", 0);
+                writer.Write(iFinalFBMessage);
                 writer.Flush();
 
-                int iLanguageIdx = PlayerPrefs.GetInt(p + "LANGUAGE", 100);
-                writer.Write(iLanguageIdx);
+                int iFirstFBConnect = PlayerPrefs.GetInt("FIRST_FB_CONNECT", 0);
+                writer.Write(iFirstFBConnect);
                 writer.Flush();
 
-                int iShowTimer = PlayerPrefs.GetInt(p + "SHOW_TIMER", 0);
-                writer.Write(iShowTimer);
+                Debug.Log("Saving profile " + PlayerPrefs.GetInt("PROFILE", 0));
+                int iProfile = PlayerPrefs.GetInt("PROFILE", 0);
+                writer.Write(iProfile);
                 writer.Flush();
-
-                Debug.Log("==========> Saving full screen " + PlayerPrefs.GetInt(p + "FULL_SCREEN", 1));
-                int iFullScreen = PlayerPrefs.GetInt(p + "FULL_SCREEN", 1);
-                writer.Write(iFullScreen);
-                writer.Flush();
-
-                // This loop uses <=, so it writes TOTAL_CHAPTERS + 1 values; Load reads the same
-                // count.
-                for (int c = 0; c <= Pergamino.TOTAL_CHAPTERS; c++)
-                {
-                    int iPergamino = PlayerPrefs.GetInt(p + "PERGAMINO_" + c, 0);
-                    writer.Write(iPergamino);
-                    writer.Flush();
-                }
-
-                int iShowHelp = PlayerPrefs.GetInt(p + "SHOW_HELP", 0);
-                writer.Write(iShowHelp);
-                writer.Flush();
-            }
-
-            // These last three values are global and follow all three profile blocks.
-            int iFinalFBMessage = PlayerPrefs.GetInt("FINAL_FB_MESSAGE", 0);
-            writer.Write(iFinalFBMessage);
-            writer.Flush();
-
-            int iFirstFBConnect = PlayerPrefs.GetInt("FIRST_FB_CONNECT", 0);
-            writer.Write(iFirstFBConnect);
-            writer.Flush();
-
-            Debug.Log("Saving profile " + PlayerPrefs.GetInt("PROFILE", 0));
-            int iProfile = PlayerPrefs.GetInt("PROFILE", 0);
-            writer.Write(iProfile);
-            writer.Flush();
       
-            writer.Close();
-            stream.Close();
-            stream.Dispose();
+            }
+            finally
+            {
+                writer.Close();
+                stream.Close();
+                stream.Dispose();
+            }
         }
         else
         {
@@ -415,71 +421,78 @@ public class ConfigGame : MonoBehaviour
             {
                 Debug.Log("[ConfigGame:Load] File seems correctLoading.");
                 BinaryReader reader = new BinaryReader(stream);
-
-                int iReadFileVersion = reader.ReadInt32();
-                Debug.Log("Reading file version " + iReadFileVersion + ", current version " + m_iSaveDataVersion);
-                if (iReadFileVersion == m_iSaveDataVersion)
+                try
                 {
-                    for (int p = 0; p < 3; p++)
+                    int iReadFileVersion = reader.ReadInt32();
+                    Debug.Log("Reading file version " + iReadFileVersion + ", current version " + m_iSaveDataVersion);
+                    if (iReadFileVersion == m_iSaveDataVersion)
                     {
-                        PlayerPrefs.SetString(p + "NICK", reader.ReadString());
-                        PlayerPrefs.SetInt(p + "NUM_RINGS", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "NUM_RINGS_IDX", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "NUM_BALLS", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "NUM_MOVES", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "MUSIC", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "BALL_TYPE", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "HELPER_ON", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "SOUND_ON", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "BACKGROUND_COLOR", reader.ReadInt32());
-
-                        // Get the number of levels in our save file
-                        int iNumLevels      = reader.ReadInt32();
-                        int iNumTotalLevels = GetNumLevels();
-
-                        // Get our level scores.
-                        for (int i = 0; i < iNumLevels; i++)
+                        for (int p = 0; p < 3; p++)
                         {
-                            int iScore = reader.ReadInt32();
-                            PlayerPrefs.SetInt(p + "SCORE_LEVEL_" + i, iScore);
+                            PlayerPrefs.SetString(p + "NICK", reader.ReadString());
+                            PlayerPrefs.SetInt(p + "NUM_RINGS", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "NUM_RINGS_IDX", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "NUM_BALLS", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "NUM_MOVES", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "MUSIC", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "BALL_TYPE", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "HELPER_ON", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "SOUND_ON", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "BACKGROUND_COLOR", reader.ReadInt32());
 
-                            float fTime = reader.ReadSingle();
-                            PlayerPrefs.SetFloat(p + "BEST_TIME_RESOLVE_" + i, fTime);
+                            // Get the number of levels in our save file
+                            int iNumLevels      = reader.ReadInt32();
+                            int iNumTotalLevels = GetNumLevels();
 
+                            // Get our level scores.
+                            for (int i = 0; i < iNumLevels; i++)
+                            {
+                                int iScore = reader.ReadInt32();
+                                PlayerPrefs.SetInt(p + "SCORE_LEVEL_" + i, iScore);
+
+                                float fTime = reader.ReadSingle();
+                                PlayerPrefs.SetFloat(p + "BEST_TIME_RESOLVE_" + i, fTime);
+
+                            }
+
+                            // Fill in with zeroes in case the levels are larger.
+                            for (int i = iNumLevels; i < iNumTotalLevels; i++)
+                            {
+                                PlayerPrefs.SetInt(p + "SCORE_LEVEL_" + i, 0);
+                            }
+
+                            PlayerPrefs.SetInt(p + "BEST_LEVEL", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "LANGUAGE", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "SHOW_TIMER", reader.ReadInt32());
+                            PlayerPrefs.SetInt(p + "FULL_SCREEN", reader.ReadInt32());
+                            Debug.Log("==========> Loading full screen " + PlayerPrefs.GetInt(p + "FULL_SCREEN", 1));
+                            for (int c = 0; c <= Pergamino.TOTAL_CHAPTERS; c++)
+                            {
+                                PlayerPrefs.SetInt(p + "PERGAMINO_" + c, reader.ReadInt32());
+                            }
+
+                            // This check always passes, because the outer check only lets version 7
+                            // through.
+                            if (iReadFileVersion >= 7)
+                                PlayerPrefs.SetInt(p + "SHOW_HELP", reader.ReadInt32());
+
+                            Debug.Log("==========> Loading full screen " + PlayerPrefs.GetInt(p + "FULL_SCREEN", 1));
                         }
 
-                        // Fill in with zeroes in case the levels are larger.
-                        for (int i = iNumLevels; i < iNumTotalLevels; i++)
-                        {
-                            PlayerPrefs.SetInt(p + "SCORE_LEVEL_" + i, 0);
-                        }
+                        PlayerPrefs.SetInt("FINAL_FB_MESSAGE", reader.ReadInt32());
+                        PlayerPrefs.SetInt("FIRST_FB_CONNECT", reader.ReadInt32());
 
-                        PlayerPrefs.SetInt(p + "BEST_LEVEL", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "LANGUAGE", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "SHOW_TIMER", reader.ReadInt32());
-                        PlayerPrefs.SetInt(p + "FULL_SCREEN", reader.ReadInt32());
-                        Debug.Log("==========> Loading full screen " + PlayerPrefs.GetInt(p + "FULL_SCREEN", 1));
-                        for (int c = 0; c <= Pergamino.TOTAL_CHAPTERS; c++)
-                        {
-                            PlayerPrefs.SetInt(p + "PERGAMINO_" + c, reader.ReadInt32());
-                        }
-
-                        // This check always passes, because the outer check only lets version 7
-                        // through.
-                        if (iReadFileVersion >= 7)
-                            PlayerPrefs.SetInt(p + "SHOW_HELP", reader.ReadInt32());
-
-                        Debug.Log("==========> Loading full screen " + PlayerPrefs.GetInt(p + "FULL_SCREEN", 1));
+                        PlayerPrefs.SetInt("PROFILE", reader.ReadInt32());
                     }
-
-                    PlayerPrefs.SetInt("FINAL_FB_MESSAGE", reader.ReadInt32());
-                    PlayerPrefs.SetInt("FIRST_FB_CONNECT", reader.ReadInt32());
-
-                    PlayerPrefs.SetInt("PROFILE", reader.ReadInt32());
+                    else
+                    {
+                        Debug.Log("Ignoring saved data because is out of date!");
+                    }
                 }
-                else
+                catch (IO.EndOfStreamException)
                 {
-                    Debug.Log("Ignoring saved data because is out of date!");
+                    // A file cut short keeps what was read before its end.
+                    Debug.Log("Saved data ends too early!");
                 }
 
                 // End of the data. Close.

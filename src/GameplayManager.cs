@@ -673,7 +673,8 @@ public class GameplayManager : MonoBehaviour
 
 	/// <summary>
 	/// Returns a new texture resized with bilinear filtering when algo is 1; any other algo returns
-	/// a blank texture of the requested size. The source is duplicated first.
+	/// a blank texture of the requested size. The source is duplicated first, and the duplicate
+	/// destroyed at the end.
 	/// </summary>
 	Texture2D resizeTexture(Texture2D tex, int width, int height, int algo)
 	{
@@ -748,10 +749,11 @@ public class GameplayManager : MonoBehaviour
 			break;
 		}
 
+		Destroy(source);
 		return result;
 	}
 
-	void OnDisabled()
+	void OnDisable()
 	{
 		m_AudioMusicSelected	= null;
 
@@ -815,7 +817,9 @@ public class GameplayManager : MonoBehaviour
             // 1024x768; the stored texture is twice that size.
             float iWidth  = 102 * iW * 1.2f * 1.6f;
             float iHeigh = 80  * iH * 1.2f * 1.6f;
+            Texture2D aFullPhoto = m_TexturePhoto;
             m_TexturePhoto = resizeTexture(m_TexturePhoto, (int)iWidth * 2, (int)iHeigh * 2, 1);
+            Destroy(aFullPhoto);
             m_TexturePhoto.Compress(true);
             m_TexturePhoto.Apply();
 
@@ -1459,6 +1463,7 @@ public class GameplayManager : MonoBehaviour
             }
 
             m_SavedMovements[GetNumMovementsDone() - 1] = aExisting;
+            return;
 		}
 		else
 		{
@@ -1476,7 +1481,7 @@ public class GameplayManager : MonoBehaviour
 			m_SavedMovements.Add(aNewMovement);
 		}
 
-		// Every move past the solution length costs 100 points.
+		// Every move added past the solution length costs 100 points.
 		if(m_SavedMovements.Count > m_SolutionMovements.Length)
 		{
             m_iPoints -= 100;
@@ -1789,8 +1794,9 @@ public class GameplayManager : MonoBehaviour
                 m_fGenerationTime = 0.2f;
 
                 // Fires when only one move remains, so the fade-out and camera animation overlap
-                // the final animated rotation; replay and solve skip this.
-                if (!ACTIVATE_BALLS_FALLING && m_iNumMoves == m_SolutionMovements.Length-1 && !m_bWaitForReplay && !m_bWaitForResolve)
+                // the final animated rotation (after the only move of a one-move scramble); replay
+                // and solve skip this.
+                if (!ACTIVATE_BALLS_FALLING && m_iNumMoves == Mathf.Max(m_SolutionMovements.Length-1, 1) && !m_bWaitForReplay && !m_bWaitForResolve)
                 {
                     if(m_SoundManager.IsPlayingMusic() == false)
                     {
@@ -1801,7 +1807,7 @@ public class GameplayManager : MonoBehaviour
                     Camera.main.animation.Play();
                     m_bSlowGeneration = true;
                     m_LaunchRays = true;
-                    m_fCurrAngle = m_SolutionMovements[m_iNumMoves].fAngleMove;
+                    m_fCurrAngle = m_SolutionMovements[m_SolutionMovements.Length-1].fAngleMove;
                 }
             }
 
@@ -2452,6 +2458,8 @@ public class GameplayManager : MonoBehaviour
                     PlayerPrefs.SetInt("LEVEL_MENU", 1);
                     PlayerPrefs.SetInt("SHOW_48LEVEL_POPUP", 1);
                     m_Fader.FadeIn(0.5f, OnFadeInGoToMenu);
+                    m_Fader.SetLoading(true);
+                    return;
                 }
             }
 

@@ -37,15 +37,15 @@ public class Indicator : MonoBehaviour
 		
 		mTimeToChange							-= Time.deltaTime;
 		
-		// The material settings and shader are set every frame until the timer runs out.
-		renderer.material.SetTexture("_LightTex", null);
-		renderer.material.EnableKeyword("NONORMALMAP");
-		renderer.material.SetColor("_SpecColor", new Color(1,1,1,0));
-		
-		renderer.material.shader				= Shader.Find("BallsPack/ToonLight Color");
-		
+		// The material settings and steady shader are set once the timer runs out.
 		if(mTimeToChange < 0.0f)
 		{
+			renderer.material.SetTexture("_LightTex", null);
+			renderer.material.EnableKeyword("NONORMALMAP");
+			renderer.material.SetColor("_SpecColor", new Color(1,1,1,0));
+			
+			renderer.material.shader				= Shader.Find("BallsPack/ToonLight Color");
+			
 			m_HasToChange						= false;
 			renderer.material.SetTexture("_MainTex", m_TextureOn);
 		}

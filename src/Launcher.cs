@@ -90,7 +90,7 @@ public class Launcher : MonoBehaviour
 		}
 	}
 
-	void OnDisabled()
+	void OnDisable()
 	{
 		if( m_TextureSplash )
 			Destroy( m_TextureSplash );

@@ -159,10 +159,12 @@ public class LevelWindow : MonoBehaviour
 			
 			m_Transform.localScale = m_vScale*f;
 			
-			// When the timer runs out the scale is not put back to m_vScale, so it stays at the
-			// last wobble value.
+			// When the timer runs out the scale is put back to m_vScale.
 			if( m_fTimer < 0 )
+			{
 				m_bVibrate = false;
+				m_Transform.localScale = m_vScale;
+			}
 		}
 		
 		if( m_Fader.IsFading() )

@@ -202,13 +202,14 @@ public class MainMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Ignores the call while m_bLoadingLevel is set; the actual load waits for the fade to black
-    /// to finish.
+    /// Ignores the call while m_bLoadingLevel is set, or while a fade would ignore the fade to
+    /// black; the actual load waits for that fade to finish.
     /// </summary>
     public void LoadLevel(string name)
     {
-        if (!m_bLoadingLevel)
+        if (!m_bLoadingLevel && !m_Fader.IsFading())
         {
+            m_bLoadingLevel = true;
             m_Sound.StopAll(5.0f);
             m_bBlackFade = true;
             m_szNewLevel = name;

@@ -73,7 +73,7 @@ public class MenuStateCredits : MenuState
         float x = 0.0f;
         // The first entry starts 272 above the bottom of the box: 460.8 - 272 = 188.8 from its
         // top.
-        float y = m_Rect.yMax - 272;
+        float y = m_Rect.height - 272;
 
         for (int i = 0; i < creditsNode.ChildNodes.Count; i++)
         {

@@ -77,6 +77,13 @@ public class MenuStateLevels : MenuState {
     for (int slot = 0; slot < MenuStateLevels.MAX_LEVELS_WINDOW; slot++) {
       // Slot maps to a global level index, for example page 1, slot 3 → level 15.
       int levelIndex = (MenuStateLevels.MAX_LEVELS_WINDOW * this.m_iCurrPage) + slot;
+      // A slot past the last level (a last page that is not full) is hidden and locked.
+      bool hasLevel = levelIndex < levelManager.GetNumStages();
+      this.m_Windows[slot].gameObject.active = hasLevel;
+      if (!hasLevel) {
+        this.m_Windows[slot].ShowLock(true);
+        continue;
+      }
       bool isFinalLevel = (levelManager.GetNumStages() - 1) == levelIndex;
       bool isLocked = levelIndex > this.m_iBestLevel;
       if (isFinalLevel) {

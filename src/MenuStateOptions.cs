@@ -244,9 +244,9 @@ public class MenuStateOptions : MenuState {
         // Row 5 is the player slot, so both of its arrows change the profile.
         mActionsArray[iAction % 6]();
 
-        // This runs only for index 5, the left arrow of the player row, after the slot change. A
-        // nickname that is empty or all spaces is replaced by the localized default name.
-        if (iAction == 5) {
+        // This runs for the player row's arrows (5 and 11), after the slot change. A nickname that
+        // is empty or all spaces is replaced by the localized default name.
+        if (iAction % 6 == 5) {
             bool bEmpty = true;
             for (int j = 0; j < m_szCachedNickname.Length; j++) {
                 if (m_szCachedNickname[j] != ' ') {
@@ -316,15 +316,14 @@ public class MenuStateOptions : MenuState {
             }
         }
 
+        // The arrows, credits, reset, back and help are disabled while the popup is open.
+        GUI.enabled = !m_bIsPopup;
         for (int i = 0; i < m_ClickButtons.Length; i++) {
             if (GUI.Button(m_ClickButtons[i], string.Empty, m_Menu.m_GuiSkin.GetStyle(i < 6 ? "buttonoptionsleft" : "buttonoptionsright"))) {
                 ProcessButtonAction(i);
             }
         }
 
-        // Credits, reset, back and help are disabled while the popup is open. The arrow buttons
-        // are drawn before this line, so they stay clickable.
-        GUI.enabled = !m_bIsPopup;
         if (GUI.Button(new Rect(240, 624, 256, 96), m_Menu.mLoc.Localize("LTXT_CREDITS"), m_Menu.m_GuiSkin.button)) {
             this.m_Menu.m_Sound.PlaySound(this.m_Menu.m_AudioClick, 0.3f, false);
             ConfigGame config = Object.FindObjectOfType(typeof(ConfigGame)) as ConfigGame;

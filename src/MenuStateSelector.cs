@@ -264,8 +264,8 @@ public class MenuStateSelector : MenuState {
 		else // m_iCurrentRow >= 0
 		{
 			// Dragging up lowers mouse y, so dif is positive and the strip moves down by the same
-			// pixels.
-			float dif = m_fOldPosY - Input.mousePosition.y;
+			// distance, scaled from screen pixels to the 768-high canvas.
+			float dif = (m_fOldPosY - Input.mousePosition.y) * 768.0f / Screen.height;
 			m_fOldPosY = Input.mousePosition.y;
 			
 			Rect r = m_RectInternFrames[m_iCurrentRow];

@@ -51,6 +51,8 @@ public class Pergamino : MonoBehaviour
 		bool bIsFinalMessage = iChapter == m_iLevels.Length;
 		Debug.Log ("Is final message: " + bIsFinalMessage + ", is forced show page " + bIsForcedChapter);
 		
+		// Pages still loading for an earlier chapter are dropped.
+		StopAllCoroutines();
 		HideAll (true);
 		
 		m_bPagesFinished = true;
@@ -189,6 +191,7 @@ public class Pergamino : MonoBehaviour
 		
 		m_PagesRenderers[aIndex].materials[1].mainTexture = m_LoadedTextures[aIndex];
 		
+		m_WWWLoader.Dispose();
 		m_WWWLoader = null;
 	}
 

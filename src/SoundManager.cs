@@ -152,6 +152,11 @@ public class SoundManager : MonoBehaviour
 	
 	public void Activate(bool _bActivate)
 	{
+		// Reactivating stops at once what a deactivation is still fading, so that fade cannot
+		// stop what plays next.
+		if(_bActivate && !m_bActive)
+			StopAll();
+
 		m_bActive = _bActivate;
 		
 		if(_bActivate == false)
@@ -198,7 +203,9 @@ public class SoundManager : MonoBehaviour
 	
     public void SetMusicVolume(float volume)
 	{
-		// Stop fading
+		// Stop fading; the outgoing track stops with it.
+		if (m_bFading)
+			m_AudioSources[(m_iMusicIndex + m_iMusicSources - 1) % m_iMusicSources].Stop();
         m_bFading = false;
 
         volume = Mathf.Clamp01(volume);
@@ -406,6 +413,9 @@ public class SoundManager : MonoBehaviour
         Debug.Log("====> Playing music " + clip.name);
         if (!m_bActive || m_bLockPlay)
 			return null;
+
+		// A fade-out still running would scale down and stop the new track.
+		StopAllCoroutines();
 		
 		// Music alternates between the music slots. The slot that played before is not stopped
 		// here.
@@ -445,6 +455,9 @@ public class SoundManager : MonoBehaviour
         {
 			return;
         }
+
+		// A fade-out still running would scale down and stop the new track.
+		StopAllCoroutines();
 
 		// The old volume is read before the index moves, while it still points at the outgoing
 		// slot.
@@ -562,7 +575,7 @@ public class SoundManager : MonoBehaviour
 	
 	void Update ()
 	{
-        if (!m_bActive)
+        if (!m_bActive || m_bPaused)
 			return;
 
 		float dt = Time.deltaTime;

@@ -216,9 +216,9 @@ namespace UnityEngine
     }
 
     /// <summary>Reads a file:// address at once; error is set when the file is missing.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
-        readonly byte[] m_Bytes;
+        byte[] m_Bytes;
         readonly string m_Error;
         readonly string m_Name;
 
@@ -232,6 +232,9 @@ namespace UnityEngine
 
         public bool isDone { get { return true; } }
         public string error { get { return m_Error; } }
+
+        /// <summary>Lets the loaded bytes go.</summary>
+        public void Dispose() { m_Bytes = null; }
 
         /// <summary>Sizes the texture from the PNG header and names it after the file; a failed load leaves it as it was.</summary>
         public void LoadImageIntoTexture(Texture2D tex)

@@ -84,8 +84,8 @@ namespace Game.Tests
             Assert.Equal("Ana", PlayerPrefs.GetString("0NICK"));
             for (int i = 0; i < 3; i++) s.Run("key Backspace");
             s.Run("type    ");
-            s.Arrow(Slot + Right);
             s.Arrow(Slot);
+            s.Arrow(Slot + Right);
             Assert.Equal("PLAYER 1", PlayerPrefs.GetString("0NICK"));
         }
 
@@ -96,6 +96,8 @@ namespace Game.Tests
             Session.Find<ConfigGame>().UnlockAllLevelsLastWithOneStar();
             s.Click("Reset player");
             Assert.NotNull(Session.Drawn("label", "Delete all the progress of this player?"));
+            s.Arrow(Slot + Right);
+            Assert.Equal(0, PlayerPrefs.GetInt("PROFILE"));
             s.Click("Cancel");
             Assert.Equal(3, PlayerPrefs.GetInt("0SCORE_LEVEL_0"));
             s.Click("Reset player");
@@ -114,12 +116,15 @@ namespace Game.Tests
             s.Click("Credits");
             Assert.True(new FileInfo(s.ProfileFile).Length > 0);
             Assert.Equal(MenuState.MenuType.MENU_CREDITS, Session.Find<MainMenu>().GetCurrentStateType());
+            // The first entry starts 188.8 below the top of the box at 230.4, then scrolls up.
             GUIDrawn title = Session.Drawn("label", "Game design");
-            Assert.NotNull(title);
+            Assert.InRange(title.rect.y, 230.4f + 188.8f - 40, 230.4f + 188.8f);
+            Assert.Equal(1f, title.alpha);
             s.Run("wait 2");
             GUIDrawn later = Session.Drawn("label", "Game design");
             Assert.True(later.rect.y < title.rect.y - 50);
-            Assert.True(later.alpha > title.alpha);
+            s.Run("wait 3");
+            Assert.True(Session.Drawn("label", "Game design").alpha < 0.5f);
             s.Run("wait 60");
             Assert.Equal(MenuState.MenuType.MENU_OPTIONS, Session.Find<MainMenu>().GetCurrentStateType());
 

@@ -50,17 +50,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AProfileFileOfAnotherVersionIsIgnored()
+        public void AProfileFileCutShortKeepsWhatItHoldsAndOneOfAnotherVersionIsIgnored()
         {
             string data = Session.NewDataPath();
             Session first = Session.AtMenu(data);
             PlayerPrefs.SetInt("0LANGUAGE", 1);
+            PlayerPrefs.SetInt("0SOUND_ON", 0);
             first.Run("quit");
             byte[] bytes = File.ReadAllBytes(first.ProfileFile);
+            File.WriteAllBytes(first.ProfileFile, bytes.Take(bytes.Length - 8).ToArray());
+
+            Session second = new Session(data);
+            second.Run("wait 6");
+            Assert.NotNull(Session.Drawn("texture", "IntroFilm"));
+            Assert.DoesNotContain("IntroFilmSound", second.Screen());
+            second.Run("wait 6");
+            Assert.NotNull(Session.Drawn("button", "Modo carrera"));
+            second.AssertNoExceptions();
+
             bytes[0] = 6;
             File.WriteAllBytes(first.ProfileFile, bytes);
-
-            Session second = Session.AtMenu(data);
+            Session third = Session.AtMenu(data);
             Assert.NotNull(Session.Drawn("button", "Racing mode"));
         }
     }

@@ -181,6 +181,12 @@ namespace Game.Tests
             s.Click("Chapter 1");
             Assert.False(pergamino.ArePagesFinished());
             Assert.NotNull(Session.Drawn("texture", "Continue"));
+
+            pergamino.ShowChapter(0);
+            pergamino.ShowChapter(1);
+            s.Run("wait 1");
+            Assert.Equal("Pergaminos/EN_C02_P01.png", pergamino.m_PagesRenderers[0].materials[1].mainTexture.name);
+            s.AssertNoExceptions();
         }
 
         [Fact]
@@ -242,7 +248,7 @@ namespace Game.Tests
             Assert.Equal(scene, Application.loadedLevelName);
             if (scene == "Menu") Assert.Equal(menu, Session.Find<MainMenu>().GetCurrentStateType());
             if (level == 46) Assert.NotNull(Session.Drawn("label", "This level is locked. Solve the previous level first."));
-            Assert.Equal(level == 47 ? 47 : level + 1, PlayerPrefs.GetInt("CURR_LEVEL"));
+            Assert.Equal(level == 47 || !allThreeStars ? level : level + 1, PlayerPrefs.GetInt("CURR_LEVEL"));
         }
 
         [Fact]

@@ -41,13 +41,14 @@ namespace Game.Tests
         [Fact]
         public void SetupSavesItsChoicesAndGoLoadsThem()
         {
-            Session s = Session.AtMenu();
+            Session s = Session.AtMenu(screen: "2048x1536");
             s.Click("Relax mode");
             s.Click("DOWN", 2);
             s.Click("DOWN", 2);
             Assert.Equal(4, PlayerPrefs.GetInt("0NUM_MOVES"));
-            // Drag the balls column up by two cells (91.2 pixels each) to pick 16 balls.
-            s.Run("down 321 358", "move 321 300", "move 321 250", "move 321 175", "up 321 175", "wait 1");
+            // Drag the balls column up by two cells (91.2 design pixels each, doubled on this screen)
+            // to pick 16 balls.
+            s.Run("down 642 716", "move 642 600", "move 642 500", "move 642 350", "up 642 350", "wait 1");
             Assert.Equal(16, PlayerPrefs.GetInt("0NUM_BALLS"));
             s.Click("BACK");
             s.Click("Relax mode");
@@ -59,6 +60,20 @@ namespace Game.Tests
             Assert.Equal(4, Session.Scramble().Length);
             Assert.Equal(1, PlayerPrefs.GetInt("RELAX_MODE"));
             s.AssertNoExceptions();
+        }
+
+        [Fact]
+        public void AOneMoveScrambleFadesTheBoardIn()
+        {
+            Session s = Session.AtMenu();
+            s.Click("Relax mode");
+            s.ClickCentre(Session.Drawn("button", "GO!").rect);
+            PlayerPrefs.SetInt("0NUM_MOVES", 1);
+            s.Run("wait 10");
+            Assert.Single(Session.Scramble());
+            Assert.Equal("ESTATE_PLAYING", Session.State());
+            Assert.True(Session.Find<FadeManager>().m_fAlpha < 0.05f);
+            Assert.Contains("sound \"Na-04\"", s.Screen());
         }
 
         [Fact]

@@ -102,6 +102,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NoFadeOrPauseSilencesWhatPlaysAfterIt()
+        {
+            SoundManager sound = QuietSound();
+            sound.PlayMusic(new AudioClip("Old", 60), 1f, true);
+            sound.StopMusic(1f);
+            AudioSource music = sound.PlayMusic(new AudioClip("New", 60), 1f, true);
+            for (int i = 0; i < 40; i++) Engine.Frame();
+            Assert.True(music.isPlaying);
+            Assert.Equal(1f, music.volume);
+
+            sound.Activate(false);
+            sound.Activate(true);
+            sound.PlaySound(new AudioClip("Click", 60), 1f);
+            AudioSource effect = sound.m_AudioSources.Skip(2).Single(a => a.isPlaying);
+            for (int i = 0; i < 40; i++) Engine.Frame();
+            Assert.True(effect.isPlaying);
+
+            music = sound.PlayMusic(new AudioClip("Song", 60), 1f, true);
+            sound.OnPauseGame();
+            for (int i = 0; i < 30; i++) Engine.Frame();
+            Assert.False(music.isPlaying);
+            sound.OnResumeGame();
+            Assert.True(music.isPlaying);
+        }
+
+        [Fact]
         public void EffectsTakeThePoolInTurnAndToEndSlotsUntilFull()
         {
             SoundManager sound = QuietSound();

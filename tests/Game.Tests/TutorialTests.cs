@@ -12,8 +12,14 @@ namespace Game.Tests
         {
             Session s = Session.AtMenu();
             s.Click("Tutorial");
-            s.Run("wait 8");
+            for (int i = 0; i < 100 && Session.State() != "ESTATE_PLAYING"; i++) s.Run("wait 0.1");
             Assert.Equal("ESTATE_PLAYING", Session.State());
+            // The markers flicker for a second, then settle on the steady shader.
+            Indicator marker = ((Indicator[])Session.Field(Session.Find<GameplayManager>(), "mIndicators"))[0];
+            s.Run("wait 0.5");
+            Assert.Equal("BallsPack/ToonLight Color Flicker", marker.renderer.material.shader.name);
+            s.Run("wait 1");
+            Assert.Equal("BallsPack/ToonLight Color", marker.renderer.material.shader.name);
             Assert.NotNull(Session.Drawn("label", "Welcome! Your goal is to put every ball back on the ring of its colour."));
             s.Click("Continue");
             Assert.NotNull(Session.Drawn("label", Text1));
