@@ -13,8 +13,8 @@ public class Background : MonoBehaviour {
 		if (mUseRelativeSize)
 		{
 			// Calculate difference between loaded level and required one
-			float fHeightRelativeDif = ((float)Screen.height / (float)768.0f);
-			float fWidthRelativeDif = ((float)Screen.width / (float)1024.0f);
+			float fHeightRelativeDif = (Screen.height / 768.0f);
+			float fWidthRelativeDif = (Screen.width / 1024.0f);
 
 			// Multiply both scales
 			Vector3 scale = transform.localScale;
@@ -65,7 +65,7 @@ public class Background : MonoBehaviour {
 
 	public void RefreshVisibleState()
 	{
-		float currentAspectRatio = (float)Screen.width / (float)Screen.height;
+		float currentAspectRatio = (float)Screen.width / Screen.height;
 		float ratio = (960.0f/640.0f);
 		// Only an exact 3:2 screen such as 960x640 shows the iPhone plane; every other aspect
 		// shows this renderer.

@@ -29,8 +29,8 @@ public class GameMenuStateResults : GameMenuState
         // 2048x1536 screen it becomes (704, 969.6, 640, 160).
         mContinueButtonRectLogic = new Rect(352, 484.8f, 320, 80);
 
-        float hRatio = (float)UnityEngine.Screen.height / 768f;
-        float wRatio = (float)UnityEngine.Screen.width / 1024f;
+        float hRatio = UnityEngine.Screen.height / 768f;
+        float wRatio = UnityEngine.Screen.width / 1024f;
 
         mContinueButtonRectLogic.x *= wRatio;
         mContinueButtonRectLogic.width *= wRatio;

@@ -829,7 +829,7 @@ public class GameplayManager : MonoBehaviour
             DestroyImmediate(aTargetTexture);
 
             m_MiniMap.texture = m_TexturePhoto;
-            m_MiniMap.pixelInset = new Rect(((float)Screen.width*0.5f) - iWidth*0.5f, -iHeigh-5, iWidth, iHeigh);
+            m_MiniMap.pixelInset = new Rect((Screen.width*0.5f) - iWidth*0.5f, -iHeigh-5, iWidth, iHeigh);
             m_MiniMap.transform.position = new Vector3(0,1,0);
             // When the timer is hidden the frame moves up by 5 x 1.6 = 8 pixels.
             float iFrameYMove = PlayerPrefs.GetInt(m_iCurrProfile + "SHOW_TIMER") == 0 ? 5 : 0;

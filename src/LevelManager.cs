@@ -32,7 +32,7 @@ public class LevelManager : MonoBehaviour
 
 	void ParseLevelData()
 	{
-		TextAsset txtAsset = (TextAsset)Resources.Load( "levels" ) as TextAsset;
+		TextAsset txtAsset = Resources.Load( "levels" ) as TextAsset;
 		XmlTextReader XMLreader = new XmlTextReader( new StringReader(txtAsset.text) );
 		XMLreader.XmlResolver = null;
 		// Moves past the XML declaration before XmlDocument loads the rest.
@@ -97,7 +97,7 @@ public class LevelManager : MonoBehaviour
 		{
 			for( int j = 0; j < m_Levels[i].Moves.Count; j++ )
 			{
-				Debug.Log( "Stage " + (i+1) + ": circles " + (int)m_Levels[i].Moves[j].iCircle + ", moves " + (int)m_Levels[i].Moves[j].iSlotMoves ); 
+				Debug.Log( "Stage " + (i+1) + ": circles " + m_Levels[i].Moves[j].iCircle + ", moves " + m_Levels[i].Moves[j].iSlotMoves ); 
 			}
 		}
 		Debug.Log( "==============================================================" );

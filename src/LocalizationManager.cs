@@ -110,7 +110,7 @@ public class LocalizationManager : MonoBehaviour
 	    // Load the texture files
 		szTextFile += m_szLanguage;
 		// The resource path is "Languages/" plus the lowercase language name.
-		TextAsset txtAsset = (TextAsset)Resources.Load( szTextFile, typeof(TextAsset) ) as TextAsset;
+		TextAsset txtAsset = Resources.Load( szTextFile, typeof(TextAsset) ) as TextAsset;
 		
  		m_Texts = new Dictionary<string,string>();
 		
@@ -162,7 +162,7 @@ public class LocalizationManager : MonoBehaviour
 	
 	void ReadBinaryFile()
 	{
-		TextAsset txtAsset = (TextAsset)Resources.Load( "Languages/" + m_szLanguage + "_bin" ) as TextAsset;
+		TextAsset txtAsset = Resources.Load( "Languages/" + m_szLanguage + "_bin" ) as TextAsset;
 		
 		if( !txtAsset )
 		{

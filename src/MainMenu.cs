@@ -351,7 +351,7 @@ public class MainMenu : MonoBehaviour
     {
         // All GUI coordinates are in a 1024x768 virtual screen, stretched to the real one; on a
         // 2048x1536 screen each unit is 2 pixels.
-        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3((float)Screen.width / 1024.0f, (float)Screen.height / 768.0f, 1.0f));
+        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(Screen.width / 1024.0f, Screen.height / 768.0f, 1.0f));
         GUI.depth = 10;
         if (m_bActive == true)
         {

@@ -45,8 +45,8 @@ public class MenuStateLevels : MenuState {
   }
   private void GenerateLevelWindows() {
     // Sizes scale from a 1024x768 reference to the real screen.
-    float scaleY = ((float)UnityEngine.Screen.height) / 768f;
-    float scaleX = ((float)UnityEngine.Screen.width) / 1024f;
+    float scaleY = UnityEngine.Screen.height / 768f;
+    float scaleX = UnityEngine.Screen.width / 1024f;
     float startY = 230f * scaleY;
     int columns = 4;
     float buttonWidth = (98.5f * scaleX) * 1.5f;
@@ -62,7 +62,7 @@ public class MenuStateLevels : MenuState {
       // rect.
       posX = (marginX + ((index % columns) * buttonWidth)) + ((index % columns) * spacingX) + (buttonWidth * 0.5f);
       // index/columns is already integer division, so rows are 0,0,0,0,1,... for a 4-column grid.
-      posY = ((buttonHeight + 20f) * UnityEngine.Mathf.FloorToInt((float)(index / columns))) + startY;
+      posY = ((buttonHeight + 20f) * UnityEngine.Mathf.FloorToInt(index / columns)) + startY;
       this.m_ButtonRectsLevels[index] = new UnityEngine.Rect(posX - (buttonWidth * 0.5f), posY - (buttonHeight * 0.5f), buttonWidth, buttonHeight);
       // A new window object is created per slot on each entry; OnExit tears them down.
       UnityEngine.GameObject windowObject = UnityEngine.Object.Instantiate(this.m_Menu.m_LevelWindow, this.m_Menu.transform.position, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
@@ -148,7 +148,7 @@ public class MenuStateLevels : MenuState {
       if (UnityEngine.Input.GetMouseButtonDown(0) && this.m_Pergamino.ArePagesFinished() && !this.m_bShowPopup && !this.m_bShowFinalMessagePopup) {
         // Input Y grows upward while GUI Y grows downward, so the mouse Y is flipped to match the
         // button rects.
-        UnityEngine.Vector3 mousePos = new UnityEngine.Vector3((float)UnityEngine.Input.mousePosition.x, (float)(UnityEngine.Screen.height - UnityEngine.Input.mousePosition.y), 0f);
+        UnityEngine.Vector3 mousePos = new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Screen.height - UnityEngine.Input.mousePosition.y, 0f);
         for (int slot = 0; slot < MenuStateLevels.MAX_LEVELS_WINDOW; slot++) {
           if (this.m_ButtonRectsLevels[slot].Contains(mousePos)) {
             bool isLocked = this.m_Windows[slot].IsLocked();
@@ -192,7 +192,7 @@ public class MenuStateLevels : MenuState {
   }
   private void UpdateGoBack() {
     if (UnityEngine.Input.GetMouseButtonDown(0) && this.m_Pergamino.ArePagesFinished()) {
-      UnityEngine.Vector3 mousePos = new UnityEngine.Vector3((float)UnityEngine.Input.mousePosition.x, (float)(UnityEngine.Screen.height - UnityEngine.Input.mousePosition.y), 0f);
+      UnityEngine.Vector3 mousePos = new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Screen.height - UnityEngine.Input.mousePosition.y, 0f);
       if (this.m_RectGoBack.Contains(mousePos)) {
         this.m_Menu.m_Sound.PlaySound(this.m_Menu.m_AudioClick, 0.3f, false);
         this.m_Menu.m_Sound.PlaySoundWithPitch(this.m_Menu.m_AudioButton, 0.5f, false, 1.2f);

@@ -292,8 +292,8 @@ public class Pergamino : MonoBehaviour
 		{
 			// Button rects use a 1024x768 layout scaled to the screen.
 			GUI.matrix = Matrix4x4.TRS (Vector3.zero, Quaternion.identity, new Vector3 
-										(	(float)Screen.width / 1024.0f, 
-											(float)Screen.height / 768.0f, 
+										(	Screen.width / 1024.0f, 
+											Screen.height / 768.0f, 
 											1.0f));
 			
 			if (GUI.Button (new Rect (892 , 640, 119.200005f, 119.200005f), string.Empty, m_Menu.m_GuiSkin.GetStyle("RoundButton")))
