@@ -135,8 +135,8 @@ public class ConfigGame : MonoBehaviour
             }
         }
 
-        // Sets chapter flags 0 to 3 only, whatever the chapter total is.
-        for (int c = 0; c < 4; c++)
+        // Sets the flags of the chapters, not of the final scroll that follows them.
+        for (int c = 0; c < Pergamino.TOTAL_CHAPTERS; c++)
         {
             PlayerPrefs.SetInt(profile + "PERGAMINO_" + c, 1);
         }   
@@ -252,7 +252,7 @@ public class ConfigGame : MonoBehaviour
                 writer.Write(m_iSaveDataVersion);
 
                 // The file always holds exactly three profile blocks; Load reads the same fixed count.
-                for (int p = 0; p < 3; p++)
+                for (int p = 0; p < MenuStateOptions.MAX_PROFILES; p++)
                 {
                     string nickString = PlayerPrefs.GetString(p + "NICK", "#_#");
                     writer.Write(nickString);
@@ -427,7 +427,7 @@ public class ConfigGame : MonoBehaviour
                     Debug.Log("Reading file version " + iReadFileVersion + ", current version " + m_iSaveDataVersion);
                     if (iReadFileVersion == m_iSaveDataVersion)
                     {
-                        for (int p = 0; p < 3; p++)
+                        for (int p = 0; p < MenuStateOptions.MAX_PROFILES; p++)
                         {
                             PlayerPrefs.SetString(p + "NICK", reader.ReadString());
                             PlayerPrefs.SetInt(p + "NUM_RINGS", reader.ReadInt32());

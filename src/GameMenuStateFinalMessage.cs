@@ -35,9 +35,9 @@ public class GameMenuStateFinalMessage : GameMenuState {
 		
 
 // Keys are prefixed with the active profile index, so each profile keeps its own won scrolls;
-// index 4 marks this final one.
+// the index after the last chapter marks this final one.
 int iProfile = PlayerPrefs.GetInt("PROFILE",0);		
-		PlayerPrefs.SetInt(iProfile + "PERGAMINO_" + 4, 1);
+		PlayerPrefs.SetInt(iProfile + "PERGAMINO_" + Pergamino.TOTAL_CHAPTERS, 1);
 		
 		m_Text = m_Menu.mLoc.Localize("LTXT_GAME_OVER_ALL");	
 		

@@ -2307,7 +2307,7 @@ public class GameplayManager : MonoBehaviour
 
                 // The level menu page moves forward when the best level reaches the last slot of
                 // the current page of 12; pages stop at 3.
-                if (iBestLevel >= iLevelPage * 12 + 11)
+                if (iBestLevel >= iLevelPage * MenuStateLevels.MAX_LEVELS_WINDOW + MenuStateLevels.MAX_LEVELS_WINDOW - 1)
                 {
                     iLevelPage++;
                     if (iLevelPage > 3)

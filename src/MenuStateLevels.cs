@@ -37,8 +37,8 @@ public class MenuStateLevels : MenuState {
     this.m_iCurrPage = UnityEngine.PlayerPrefs.GetInt("LEVEL_PAGE", 0);
     this.m_iNumLevels = this.m_Config.GetNumLevels();
     // Both arrays hold exactly MAX_LEVELS_WINDOW (12) entries, one per on-screen slot.
-    this.m_ButtonRectsLevels = new UnityEngine.Rect[12];
-    this.m_Windows = new LevelWindow[12];
+    this.m_ButtonRectsLevels = new UnityEngine.Rect[MenuStateLevels.MAX_LEVELS_WINDOW];
+    this.m_Windows = new LevelWindow[MenuStateLevels.MAX_LEVELS_WINDOW];
     this.m_Pergamino = UnityEngine.Object.FindObjectOfType(typeof(Pergamino)) as Pergamino;
     this.m_Pergamino.RefreshPergamino(-1);
     this.GenerateLevelWindows();
@@ -255,12 +255,12 @@ public class MenuStateLevels : MenuState {
     bool guiEnabled = UnityEngine.GUI.enabled;
     float chapterWidth = 147.2f;
     float chapterY = 662.4f;
-    for (int chapter = 0; chapter < 5; chapter++) {
+    for (int chapter = 0; chapter <= Pergamino.TOTAL_CHAPTERS; chapter++) {
       // A chapter button is active only once its PERGAMINO flag is 1 for this profile.
       UnityEngine.GUI.enabled = guiEnabled && UnityEngine.PlayerPrefs.GetInt(this.m_iCurrProfile + "PERGAMINO_" + chapter, 0) == 1;
       string chapterText = this.m_Menu.mLoc.Localize("LTXT_CHAPTER_" + chapter);
       // The fifth chapter button is 35.2 wider than the others.
-      if (UnityEngine.GUI.Button(new UnityEngine.Rect(128f + (chapterWidth * chapter), chapterY, (chapter == 4) ? chapterWidth + 35.2f : chapterWidth, 72f), chapterText, this.m_Menu.m_GuiSkin.GetStyle("buttonchapter"))) {
+      if (UnityEngine.GUI.Button(new UnityEngine.Rect(128f + (chapterWidth * chapter), chapterY, (chapter == Pergamino.TOTAL_CHAPTERS) ? chapterWidth + 35.2f : chapterWidth, 72f), chapterText, this.m_Menu.m_GuiSkin.GetStyle("buttonchapter"))) {
         this.m_Pergamino.ShowChapter(chapter);
       }
     }

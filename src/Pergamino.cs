@@ -84,7 +84,7 @@ public class Pergamino : MonoBehaviour
 		if (bIsFinalMessage)
 		{
 			m_iTotalPages = 1;
-			m_iCurrChapter = 4;
+			m_iCurrChapter = TOTAL_CHAPTERS;
 		}
 		else
 		{
