@@ -65,9 +65,9 @@ public class GameplayManager : MonoBehaviour
 	string				m_TimeText;
 	string				m_LevelText;
 	
-	GUIStyle			m_StyleTimes14;
+	GUIStyle			m_StyleTimes12;
 	GUIStyle			m_StyleTimesBold;
-	GUIStyle			m_StyleRoundButtons2;
+	GUIStyle			m_StyleRoundButton2;
 	GUIStyle			m_StyleRoundButton2OFF;
 	
 	Rect[]				m_RectTopHUD				= new Rect[9];
@@ -322,11 +322,11 @@ public class GameplayManager : MonoBehaviour
 	/// </summary>
 	IEnumerator LoadBlackboardTexture(string szPath)
 	{
-        string szTotalPatch				= "file://" + Application.streamingAssetsPath + "/" + szPath + ".png";
+        string szTotalPath				= "file://" + Application.streamingAssetsPath + "/" + szPath + ".png";
 
-		WWW www							= new WWW(szTotalPatch);
+		WWW www							= new WWW(szTotalPath);
 
-		Debug.Log("========================> Loading background " + szTotalPatch);
+		Debug.Log("========================> Loading background " + szTotalPath);
 
 		yield return www;
 		
@@ -417,9 +417,9 @@ public class GameplayManager : MonoBehaviour
 	
 	void InitGUIStyles()
 	{
-		m_StyleTimes14					= m_GuiSkin.GetStyle("TIMES12");
+		m_StyleTimes12					= m_GuiSkin.GetStyle("TIMES12");
 		m_StyleTimesBold				= m_GuiSkin.GetStyle("TIMES BOLD");
-		m_StyleRoundButtons2			= m_GuiSkin.GetStyle("RoundButton2");
+		m_StyleRoundButton2				= m_GuiSkin.GetStyle("RoundButton2");
 		m_StyleRoundButton2OFF			= m_GuiSkin.GetStyle("RoundButton2OFF");
 	}
 
@@ -430,72 +430,72 @@ public class GameplayManager : MonoBehaviour
 	void InitTopHUDRects()
 	{
 		// TOP RIGHT RECTS
-		float iWidth					= 208;
-		float iHeight					= 80;
+		float fWidth					= 208;
+		float fHeight					= 80;
 
 		float xPos						= 800;
 		float yPos						= 8;
 		
-		m_RectTopHUD[0]					= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectTopHUD[0]					= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 160;
-		iHeight							= 48;
+		fWidth							= 160;
+		fHeight							= 48;
 		
 		xPos							= 825.6f;
 		yPos							= 28.8f;
 		
-		m_RectTopHUD[1]					= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectTopHUD[1]					= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		xPos							= 864;
 		yPos							= 25.6f;
 
-		// Height is given iWidth on purpose or not, the label rect is 160 by 160; the bold style
+		// Height is given fWidth on purpose or not, the label rect is 160 by 160; the bold style
 		// draws inside it.
-		m_RectTopHUD[2]					= new Rect(xPos, yPos, iWidth, iWidth);
+		m_RectTopHUD[2]					= new Rect(xPos, yPos, fWidth, fWidth);
 
 		// TOP LEFT RECTS
-		iWidth							= 224;
-		iHeight							= 80;
+		fWidth							= 224;
+		fHeight							= 80;
 		xPos							= 16;
 		yPos							= 8;
 		
-		m_RectTopHUD[3]					= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectTopHUD[3]					= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 160;
-		iHeight							= 48;
+		fWidth							= 160;
+		fHeight							= 48;
 		
 		xPos							= 44.8f;
 		yPos							= 28.8f;
 		
-		m_RectTopHUD[4]					= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectTopHUD[4]					= new Rect(xPos, yPos, fWidth, fHeight);
 
 		xPos							= 88;
 		yPos							= 25.6f;
 
-		m_RectTopHUD[5]					= new Rect(xPos, yPos, iWidth, iWidth);
+		m_RectTopHUD[5]					= new Rect(xPos, yPos, fWidth, fWidth);
 
 		if(m_bIsRelaxMode == false)
 		{
 			// SECOND TOP LEFT RECTS
-			iWidth						= 176;
-			iHeight						= 64;
+			fWidth						= 176;
+			fHeight						= 64;
 			xPos						= 16;
 			yPos						= 80;
 			
-			m_RectTopHUD[6]				= new Rect(xPos, yPos, iWidth, iHeight);
+			m_RectTopHUD[6]				= new Rect(xPos, yPos, fWidth, fHeight);
 			
-			iWidth						= 160;
-			iHeight						= 48;
+			fWidth						= 160;
+			fHeight						= 48;
 			
 			xPos						= 44.8f;
 			yPos						= 100.8f;
 			
-			m_RectTopHUD[7]				= new Rect(xPos, yPos, iWidth, iHeight);
+			m_RectTopHUD[7]				= new Rect(xPos, yPos, fWidth, fHeight);
 			
 			xPos						= 80;
 			yPos						= 91.2f;
 			
-			m_RectTopHUD[8]				= new Rect(xPos, yPos, iWidth - 16, iHeight);
+			m_RectTopHUD[8]				= new Rect(xPos, yPos, fWidth - 16, fHeight);
 		}
 	}
 
@@ -509,166 +509,166 @@ public class GameplayManager : MonoBehaviour
 		float yPos						= 640;
 		
 		// HOME BUTTON
-		float iWidth					= 119.2f;
-		float iHeight					= 119.2f;
+		float fWidth					= 119.2f;
+		float fHeight					= 119.2f;
 		
 		float xPos						= 56;
 		
-		m_RectRacingMode[0]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRacingMode[0]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 91.2f;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRacingMode[1]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRacingMode[1]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		// HELP BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 216;
 		yPos							= 640;
 		
-		m_RectRacingMode[2]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRacingMode[2]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 251.2f;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRacingMode[3]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRacingMode[3]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		// UNDO BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 688.8f;
 		yPos							= 640f;
 		
-		m_RectRacingMode[4]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRacingMode[4]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 724;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRacingMode[5]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRacingMode[5]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		// RESTART BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 848.8f;
 		yPos							= 640f;
 		
-		m_RectRacingMode[6]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRacingMode[6]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 884;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRacingMode[7]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRacingMode[7]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		
 		// RELAX MODE RECTS
 		yPos							= 640;
 		
 		// HOME BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 24;
 		
-		m_RectRelaxMode[0]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[0]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 59.2f;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRelaxMode[1]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[1]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		// SOLVE BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 152;
 		yPos							= 640;
 		
-		m_RectRelaxMode[2]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[2]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 187.2f;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRelaxMode[3]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[3]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		// HELP BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 280;
 		yPos							= 640;
 		
-		m_RectRelaxMode[4]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[4]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 315.2f;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRelaxMode[5]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[5]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		// UNDO BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 624.8f;
 		yPos							= 640f;
 		
-		m_RectRelaxMode[6]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[6]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 660;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRelaxMode[7]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[7]				= new Rect(xPos, yPos, fWidth, fHeight);
 
 		// RESTART BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 752.8f;
 		yPos							= 640f;
 		
-		m_RectRelaxMode[8]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[8]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 788;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRelaxMode[9]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[9]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
 		// NEW BUTTON
-		iWidth							= 119.2f;
-		iHeight							= 119.2f;
+		fWidth							= 119.2f;
+		fHeight							= 119.2f;
 		
 		xPos							= 880.8f;
 		yPos							= 640f;
 		
-		m_RectRelaxMode[10]				= new Rect(xPos, yPos, iWidth, iHeight);
+		m_RectRelaxMode[10]				= new Rect(xPos, yPos, fWidth, fHeight);
 		
-		iWidth							= 50.4f;
-		iHeight							= 50.4f;
+		fWidth							= 50.4f;
+		fHeight							= 50.4f;
 		xPos							= 916;
 		yPos							= 640 + 34.4f;
 		
-		m_RectRelaxMode[11]				= new Rect(xPos, yPos, iWidth, iHeight);	
+		m_RectRelaxMode[11]				= new Rect(xPos, yPos, fWidth, fHeight);	
 	}
 
 	/// <summary>
@@ -789,20 +789,20 @@ public class GameplayManager : MonoBehaviour
         Camera.main.transform.position = aNewPos;
 
         // Scale from the 1024x768 design size to the real screen, used to size the thumbnail.
-        float iW = (float)Screen.width  / 1024;
-        float iH = (float)Screen.height / 768;
+        float fW = (float)Screen.width  / 1024;
+        float fH = (float)Screen.height / 768;
 
-        int aWidw = Screen.width;
-        int aHeig = Screen.height;
+        int aWidth = Screen.width;
+        int aHeight = Screen.height;
 
 		if(m_TexturePhoto != null)
 		{
 			DestroyImmediate (m_TexturePhoto);
 		}
 		
-		m_TexturePhoto = new Texture2D(aWidw, aHeig, TextureFormat.ARGB32, false);
+		m_TexturePhoto = new Texture2D(aWidth, aHeight, TextureFormat.ARGB32, false);
 
-        RenderTexture aTargetTexture = new RenderTexture(aWidw, aHeig, 24, RenderTextureFormat.ARGB32);
+        RenderTexture aTargetTexture = new RenderTexture(aWidth, aHeight, 24, RenderTextureFormat.ARGB32);
         if (aTargetTexture != null)
         {
             Camera.main.targetTexture = aTargetTexture;
@@ -815,10 +815,10 @@ public class GameplayManager : MonoBehaviour
 
             // Thumbnail size in design pixels: 102 x 80 scaled by 1.2 x 1.6, so 195.84 x 153.6 at
             // 1024x768; the stored texture is twice that size.
-            float iWidth  = 102 * iW * 1.2f * 1.6f;
-            float iHeigh = 80  * iH * 1.2f * 1.6f;
+            float fWidth  = 102 * fW * 1.2f * 1.6f;
+            float fHeight = 80  * fH * 1.2f * 1.6f;
             Texture2D aFullPhoto = m_TexturePhoto;
-            m_TexturePhoto = resizeTexture(m_TexturePhoto, (int)iWidth * 2, (int)iHeigh * 2, 1);
+            m_TexturePhoto = resizeTexture(m_TexturePhoto, (int)fWidth * 2, (int)fHeight * 2, 1);
             Destroy(aFullPhoto);
             m_TexturePhoto.Compress(true);
             m_TexturePhoto.Apply();
@@ -829,14 +829,14 @@ public class GameplayManager : MonoBehaviour
             DestroyImmediate(aTargetTexture);
 
             m_MiniMap.texture = m_TexturePhoto;
-            m_MiniMap.pixelInset = new Rect((Screen.width*0.5f) - iWidth*0.5f, -iHeigh-5, iWidth, iHeigh);
+            m_MiniMap.pixelInset = new Rect((Screen.width*0.5f) - fWidth*0.5f, -fHeight-5, fWidth, fHeight);
             m_MiniMap.transform.position = new Vector3(0,1,0);
             // When the timer is hidden the frame moves up by 5 x 1.6 = 8 pixels.
-            float iFrameYMove = PlayerPrefs.GetInt(m_iCurrProfile + "SHOW_TIMER") == 0 ? 5 : 0;
-            iFrameYMove *= 1.6f;
-            iWidth  = 152 * iW * 1.6f;
-            iHeigh = 118 * iH * 1.6f;
-            m_MiniMap_Frame.pixelInset = new Rect((m_MiniMap.pixelInset.x+(m_MiniMap.pixelInset.width*0.5f)) - iWidth*0.5f, (m_MiniMap.pixelInset.y + (m_MiniMap.pixelInset.height*0.5f)) - iHeigh*0.5f + iFrameYMove, iWidth, iHeigh);
+            float fFrameYMove = PlayerPrefs.GetInt(m_iCurrProfile + "SHOW_TIMER") == 0 ? 5 : 0;
+            fFrameYMove *= 1.6f;
+            fWidth  = 152 * fW * 1.6f;
+            fHeight = 118 * fH * 1.6f;
+            m_MiniMap_Frame.pixelInset = new Rect((m_MiniMap.pixelInset.x+(m_MiniMap.pixelInset.width*0.5f)) - fWidth*0.5f, (m_MiniMap.pixelInset.y + (m_MiniMap.pixelInset.height*0.5f)) - fHeight*0.5f + fFrameYMove, fWidth, fHeight);
             m_MiniMap_Frame.transform.position = new Vector3(0,0.99f,-1);
         }
 
@@ -924,17 +924,17 @@ public class GameplayManager : MonoBehaviour
 	{
 		if(m_Circles.Length == 3)
 		{
-			Texture[] aARightTextures = {m_TextureBalls3Rings[(iIndex*m_Circles.Length)], m_TextureBalls3Rings[(iIndex*m_Circles.Length)+1], m_TextureBalls3Rings[(iIndex*m_Circles.Length)+2]};
+			Texture[] aSetTextures = {m_TextureBalls3Rings[(iIndex*m_Circles.Length)], m_TextureBalls3Rings[(iIndex*m_Circles.Length)+1], m_TextureBalls3Rings[(iIndex*m_Circles.Length)+2]};
 
 			for(int i = 0; i < m_Circles.Length; i++)
-                m_Circles[i].SwitchBallTextures(aARightTextures[0], aARightTextures[1], aARightTextures[2]); 
+                m_Circles[i].SwitchBallTextures(aSetTextures[0], aSetTextures[1], aSetTextures[2]); 
 		}
 		else
 		{
-			Texture[] aARightTextures = {m_TextureBalls2Rings[(iIndex*m_Circles.Length)], m_TextureBalls2Rings[(iIndex*m_Circles.Length)+1]};
+			Texture[] aSetTextures = {m_TextureBalls2Rings[(iIndex*m_Circles.Length)], m_TextureBalls2Rings[(iIndex*m_Circles.Length)+1]};
 			
 			for(int i = 0; i < m_Circles.Length; i++)
-                m_Circles[i].SwitchBallTextures(aARightTextures[0], null, aARightTextures[1]); 
+                m_Circles[i].SwitchBallTextures(aSetTextures[0], null, aSetTextures[1]); 
 		}
 	}
 
@@ -972,12 +972,12 @@ public class GameplayManager : MonoBehaviour
 		int iSelectedLevel										= PlayerPrefs.GetInt("CURR_LEVEL");
 		LevelManager.SStageData stageData						= m_LevelManager.GetStageData(iSelectedLevel);
 
-		int numNextLevel										= stageData.iNumBalls;
+		int numNextBalls										= stageData.iNumBalls;
 		int numNextRings										= stageData.iNumCercles;
-		string aLevelName										= "Level_" + numNextLevel + "_" + numNextRings;
+		string aLevelName										= "Level_" + numNextBalls + "_" + numNextRings;
 
 		PlayerPrefs.SetInt("RELAX_MODE", 0);
-		PlayerPrefs.SetInt("NUM_BALLS_ADVENTURE", numNextLevel);
+		PlayerPrefs.SetInt("NUM_BALLS_ADVENTURE", numNextBalls);
 		PlayerPrefs.SetInt("NUM_MOVES_ADVENTURE", stageData.Moves.Count);
 		PlayerPrefs.SetInt("NUM_RINGS_ADVENTURE", numNextRings);
 
@@ -1055,10 +1055,10 @@ public class GameplayManager : MonoBehaviour
 		m_iCurrLevel											= _iSelectedLevel;
 		m_iAllowedMoves											= stageData.Moves.Count;
 
-		int numNextLevel										= stageData.iNumBalls;
+		int numNextBalls										= stageData.iNumBalls;
 
 		m_SolutionMovements										= new SMovement[stageData.Moves.Count];
-		m_fAngleOffset											= 360.0f / numNextLevel;
+		m_fAngleOffset											= 360.0f / numNextBalls;
 		m_iNumMoves												= 0;
 		m_eGameState											= eGameState.ESTATE_GENERATING_GAME;
 
@@ -1135,10 +1135,10 @@ public class GameplayManager : MonoBehaviour
 
 		m_iAllowedMoves											= stageData.Moves.Count;
 
-		int numNextLevel										= stageData.iNumBalls;
+		int numNextBalls										= stageData.iNumBalls;
 
 		m_SolutionMovements										= new SMovement[stageData.Moves.Count];
-		m_fAngleOffset											= 360.0f / numNextLevel;
+		m_fAngleOffset											= 360.0f / numNextBalls;
 		m_iNumMoves												= 0;
 		m_eGameState											= eGameState.ESTATE_GENERATING_GAME;
 		
@@ -1300,24 +1300,24 @@ public class GameplayManager : MonoBehaviour
 
             Debug.Log("Random slots selected " + iRandomAngleInSlots + " max available slots " + iMaxRandomAngle);
 
-            float iAngleToMove = iRandomAngleInSlots * m_fAngleOffset;
+            float fAngleToMove = iRandomAngleInSlots * m_fAngleOffset;
 
             // For 10 balls the largest turn is 6 x 36 = 216 degrees, which becomes 36 here.
-            if (iAngleToMove > 180)
+            if (fAngleToMove > 180)
             {
-                iAngleToMove -= 180;
+                fAngleToMove -= 180;
             }
 
             int iSelectedDir = UnityEngine.Random.value > 0.5f ? -1 : 1;
 
             SMovement aMoveToSolve = new SMovement();
             aMoveToSolve.eCirclePos = (ECirclePosition)iRingToMove;
-            aMoveToSolve.fAngleMove = iAngleToMove;
+            aMoveToSolve.fAngleMove = fAngleToMove;
             aMoveToSolve.fAngleSign = iSelectedDir;
 
             m_SolutionMovements[i] = aMoveToSolve;
 
-            Debug.Log("moving circle " + iRingToMove + " with angle " + iSelectedDir * iAngleToMove);
+            Debug.Log("moving circle " + iRingToMove + " with angle " + iSelectedDir * fAngleToMove);
             m_fGenerationTime = 0.1f;
 
             aPrevMoves[0] = aPrevMoves[1];
@@ -1458,8 +1458,8 @@ public class GameplayManager : MonoBehaviour
             // Magnitudes of a full turn or more wrap: 400 becomes 40.
             if (aExisting.fAngleMove > 360.0f)
             {
-                float iDir = Mathf.Floor(aExisting.fAngleMove / 360.0f);
-                aExisting.fAngleMove -= iDir * 360.0f;
+                float fTurns = Mathf.Floor(aExisting.fAngleMove / 360.0f);
+                aExisting.fAngleMove -= fTurns * 360.0f;
             }
 
             m_SavedMovements[GetNumMovementsDone() - 1] = aExisting;
@@ -1474,8 +1474,8 @@ public class GameplayManager : MonoBehaviour
 
             if (aNewMovement.fAngleMove > 360.0f)
             {
-                float iDir = Mathf.Floor(aNewMovement.fAngleMove / 360.0f);
-                aNewMovement.fAngleMove -= iDir * 360.0f;
+                float fTurns = Mathf.Floor(aNewMovement.fAngleMove / 360.0f);
+                aNewMovement.fAngleMove -= fTurns * 360.0f;
             }
 
 			m_SavedMovements.Add(aNewMovement);
@@ -1715,7 +1715,7 @@ public class GameplayManager : MonoBehaviour
 			aStart											= aSharedBalls[i].transform.position;
 			RaycastHit hit									= new RaycastHit();
 			
-			if(Physics.Raycast(aStart, new Vector3(0,0,1), out hit, 20.0f, layer))
+			if(Physics.Raycast(aStart, RayDir, out hit, 20.0f, layer))
 			{
 				aSharedBalls[i].ProcessSharedBall(hit.collider.GetComponent<Ball>());
 			}
@@ -1926,9 +1926,9 @@ public class GameplayManager : MonoBehaviour
                 if(aBallsFalling[j].bIsMoving == true)
                 {
                     SFallingBall aFallingBall = aBallsFalling[j];
-                    float iMovement = Mathf.Min(10.6f * Time.deltaTime, 4 - aBallsFalling[j].fMovedDistance);
-                    aFallingBall.ball.position += new Vector3(0, 0, iMovement);
-                    aFallingBall.fMovedDistance += iMovement;
+                    float fMovement = Mathf.Min(10.6f * Time.deltaTime, 4 - aBallsFalling[j].fMovedDistance);
+                    aFallingBall.ball.position += new Vector3(0, 0, fMovement);
+                    aFallingBall.fMovedDistance += fMovement;
                     aBallsFalling[j] = aFallingBall;
                 }
                 else if(m_fTimeToFall > 0.04f)
@@ -1990,18 +1990,18 @@ public class GameplayManager : MonoBehaviour
 			{
 				Debug.Log("===============> Click done, Checking circle to move");
 
-				Vector3				RayDir						= Input.mousePosition - m_MousePos;
+				Vector3				aDragDir					= Input.mousePosition - m_MousePos;
 				
 				// Two clicks small distances return
-				if(RayDir.sqrMagnitude > 4.0f)
+				if(aDragDir.sqrMagnitude > 4.0f)
 				{
-					float aRightProjection						= Vector3.Dot(new Vector3(RayDir.x, RayDir.y, 0), Vector3.right);
-					float aUpProjection							= Vector3.Dot(new Vector3(RayDir.x, RayDir.y, 0), Vector3.down);
+					float aRightProjection						= Vector3.Dot(new Vector3(aDragDir.x, aDragDir.y, 0), Vector3.right);
+					float aDownProjection						= Vector3.Dot(new Vector3(aDragDir.x, aDragDir.y, 0), Vector3.down);
 
                     Circle aAuxMovingCircle                     = null;
 
                     // Down-right or up-left drags, screen y up, taken against Vector3.down.
-                    if ((aRightProjection > 0 && aUpProjection > 0) || (aRightProjection < 0 && aUpProjection < 0))
+                    if ((aRightProjection > 0 && aDownProjection > 0) || (aRightProjection < 0 && aDownProjection < 0))
                     {
 						if(m_PressedBall.GetShared() == Ball.ESharedLocation.SHARED_NE)
 						{
@@ -2530,25 +2530,25 @@ public class GameplayManager : MonoBehaviour
 		// The HUD is hidden while generating and solving.
 		if(m_eGameState != eGameState.ESTATE_GENERATING_GAME && m_eGameState != eGameState.ESTATE_RESOLVING)
 		{
-			TextAnchor						alignSaver				= m_StyleTimes14.alignment;
-			m_StyleTimes14.alignment								= TextAnchor.UpperLeft;
+			TextAnchor						alignSaver				= m_StyleTimes12.alignment;
+			m_StyleTimes12.alignment								= TextAnchor.UpperLeft;
 			GUI.DrawTexture(m_RectTopHUD[0], m_TextureScoreBack);
-			GUI.Label(m_RectTopHUD[1], m_ScoreText.ToUpper(), m_StyleTimes14);
+			GUI.Label(m_RectTopHUD[1], m_ScoreText.ToUpper(), m_StyleTimes12);
 			GUI.Label(m_RectTopHUD[2], m_iPoints.ToString(), m_StyleTimesBold);
 			GUI.DrawTexture(m_RectTopHUD[3], m_TextureScoreBack);
-			GUI.Label(m_RectTopHUD[4], m_InGameMovesText.ToUpper(), m_StyleTimes14);
+			GUI.Label(m_RectTopHUD[4], m_InGameMovesText.ToUpper(), m_StyleTimes12);
 			GUI.Label(m_RectTopHUD[5], (m_SavedMovements != null ? GetNumMovementsDone().ToString() : "0") + "/" + m_SolutionMovements.Length, m_StyleTimesBold);
             if (!m_bIsRelaxMode && !m_bIsTutorial)
             {
                 GUI.DrawTexture(m_RectTopHUD[6], m_TextureScoreBack);
-                GUI.Label(m_RectTopHUD[7], m_LevelText.ToUpper(), m_StyleTimes14);
+                GUI.Label(m_RectTopHUD[7], m_LevelText.ToUpper(), m_StyleTimes12);
                 GUI.Label(m_RectTopHUD[8], (m_iCurrLevel + 1).ToString(), m_StyleTimesBold);
             }
-			m_StyleTimes14.alignment								= alignSaver;
+			m_StyleTimes12.alignment								= alignSaver;
 
             if (PlayerPrefs.GetInt(m_iCurrProfile + "SHOW_TIMER") == 1)
             {
-                GUI.Label(new Rect(432, 136, 160, 48), m_TimeText, m_StyleTimes14);
+                GUI.Label(new Rect(432, 136, 160, 48), m_TimeText, m_StyleTimes12);
             }
 
             if(m_bIsRelaxMode)
@@ -2587,7 +2587,7 @@ public class GameplayManager : MonoBehaviour
 
     void DrawRelaxModeButtons()
     {
-        if (GUI.Button(m_RectRelaxMode[0], "HOME", m_StyleRoundButtons2))
+        if (GUI.Button(m_RectRelaxMode[0], "HOME", m_StyleRoundButton2))
         {
             if (!m_bIsTutorial)
             {
@@ -2616,7 +2616,7 @@ public class GameplayManager : MonoBehaviour
 
     void DrawRacingModeButtons()
     {
-        if (GUI.Button(m_RectRacingMode[0], "HOME", m_StyleRoundButtons2))
+        if (GUI.Button(m_RectRacingMode[0], "HOME", m_StyleRoundButton2))
         {
             mMenu.HideImmediate();
             PlayerPrefs.SetInt("LEVEL_MENU", 1);
@@ -2629,7 +2629,7 @@ public class GameplayManager : MonoBehaviour
         DrawButton(m_RectRacingMode[2], m_RectRacingMode[3], "HELP", m_TextureQuestion, CanOpenHelp(), ShowHelpMenu);
         DrawButton(m_RectRacingMode[4], m_RectRacingMode[5], "UNDO", m_TextureUndo, CanUndo(), UndoLastMove);
 
-        if (GUI.Button(m_RectRacingMode[6], "RESTART", m_StyleRoundButtons2))
+        if (GUI.Button(m_RectRacingMode[6], "RESTART", m_StyleRoundButton2))
         {
             if (mMenu.IsActive())
                 mMenu.HideImmediate();
@@ -2650,7 +2650,7 @@ public class GameplayManager : MonoBehaviour
         Color aColor = aColorSave;
         aColor.a = aCanDraw ? 1.0f : 0.3f;
         GUI.color = aColor;
-        if (GUI.Button(rButton, aIdName, aCanDraw ? m_StyleRoundButtons2 : m_StyleRoundButton2OFF))
+        if (GUI.Button(rButton, aIdName, aCanDraw ? m_StyleRoundButton2 : m_StyleRoundButton2OFF))
         {
             if (aCanDraw)
             {

@@ -100,10 +100,10 @@ public class Launcher : MonoBehaviour
 
 	IEnumerator LoadPellaRaTexture( string szPath )
 	{
-	    string szTotalPatch = "file://" + Application.streamingAssetsPath + "/" + szPath + ".png";     
-	    WWW www = new WWW( szTotalPatch );
+	    string szTotalPath = "file://" + Application.streamingAssetsPath + "/" + szPath + ".png";     
+	    WWW www = new WWW( szTotalPath );
             
-	    Debug.Log( "========================> Loading background " + szTotalPatch );
+	    Debug.Log( "========================> Loading background " + szTotalPath );
 	    yield return www;
 	    // The texture is created even when the load reports an error, so OnGUI may draw whatever
 	    // LoadImageIntoTexture left in it.
