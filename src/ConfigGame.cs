@@ -286,12 +286,12 @@ public class ConfigGame : MonoBehaviour
                     writer.Write(iHelpOn);
                     writer.Flush();
 
-                    int isSoundOn = PlayerPrefs.GetInt(p + "SOUND_ON", 1);
-                    writer.Write(isSoundOn);
+                    int iSoundOn = PlayerPrefs.GetInt(p + "SOUND_ON", 1);
+                    writer.Write(iSoundOn);
                     writer.Flush();
 
-                    int isBackground = PlayerPrefs.GetInt(p + "BACKGROUND_COLOR", 0);
-                    writer.Write(isBackground);
+                    int iBackground = PlayerPrefs.GetInt(p + "BACKGROUND_COLOR", 0);
+                    writer.Write(iBackground);
                     writer.Flush();
 
                     // The stage count is written into each profile block so Load can read a file saved

@@ -251,37 +251,37 @@ public class GameMenu : MonoBehaviour
         Texture2D tex   = m_GuiSkin.GetStyle("RoundButton2").normal.background;
         GUIStyle style  = m_GuiSkin.GetStyle("TIMES12");
 
-        // A
+        // Home
         GUI.DrawTexture(new Rect(x, y, width, height), tex);
         GUI.DrawTexture(new Rect(x + 33.600002f, y + 32f, 50.4f, 50.4f), mGameplayManager.m_TextureHome);
         GUI.Label(new Rect(x - 4f, y + height - 3.2f, width + 8f, height), mLoc.Localize("LTXT_BUTTON_HOME"),style);
 
         x += fSeparation;
-        // B
+        // Solve
         GUI.DrawTexture(new Rect(x, y, 99.33334f * 1.2f, 99.33334f * 1.2f), tex );
         GUI.DrawTexture(new Rect(x + 33.600002f, y + 32f, 50.4f, 50.4f), mGameplayManager.m_TextureSolve);
         GUI.Label(new Rect(x - 4f, y + height - 3.2f, width + 8f, height), mLoc.Localize("LTXT_BUTTON_RESOLVE"),style);
         
         x += fSeparation;
-        // C
+        // Help
         GUI.DrawTexture(new Rect(x, y, 99.33334f * 1.2f, 99.33334f * 1.2f), tex );
         GUI.DrawTexture(new Rect(x + 33.600002f, y + 32f, 50.4f, 50.4f), mGameplayManager.m_TextureQuestion);
         GUI.Label(new Rect(x - 4f, y + height - 3.2f, width + 8f, height), mLoc.Localize("LTXT_BUTTON_HELP_SIGN"),style);
 
         x += fSeparation;
-        // D
+        // Undo
         GUI.DrawTexture(new Rect(x, y, 99.33334f * 1.2f, 99.33334f * 1.2f), tex );
         GUI.DrawTexture(new Rect(x + 33.600002f, y + 32f, 50.4f, 50.4f), mGameplayManager.m_TextureUndo);
         GUI.Label(new Rect(x - 4f, y + height - 3.2f, width + 8f, height), mLoc.Localize("LTXT_BUTTON_UNDO"),style);
 
         x += fSeparation;
-        // E
+        // New
         GUI.DrawTexture(new Rect(x, y, 99.33334f * 1.2f, 99.33334f * 1.2f), tex );
         GUI.DrawTexture(new Rect(x + 33.600002f, y + 32f, 50.4f, 50.4f), mGameplayManager.m_TextureRestart);
         GUI.Label(new Rect(x - 4f, y + height - 3.2f, width + 8f, height), mLoc.Localize("LTXT_BUTTON_REGENERATE"),style);
 
         x += fSeparation;
-        // F
+        // Restart
         GUI.DrawTexture(new Rect(x, y, 99.33334f * 1.2f, 99.33334f * 1.2f), tex );
         GUI.DrawTexture(new Rect(x + 33.600002f, y + 32f, 50.4f, 50.4f), mGameplayManager.m_TextureReplay);
         // The last label is widened 12 units more on each side than the others.

@@ -20,7 +20,7 @@ public class GameMenuStateResults : GameMenuState
         mOldTextAnchor = m_GuiStyle.alignment;
         m_GuiStyle.alignment = TextAnchor.UpperCenter;
 
-        mStyle2 = m_Menu.m_GuiSkin.GetStyle("TIMES BOLD 18");
+        mStyleTimesBold18 = m_Menu.m_GuiSkin.GetStyle("TIMES BOLD 18");
 
         mContinueButtonRect = new Rect(392, 508.8f, 240, 80);
 
@@ -131,24 +131,24 @@ public class GameMenuStateResults : GameMenuState
         float fStartY = 283.2f;
         float fYOffset = 40.32f;
 
-        mStyle2.alignment = TextAnchor.MiddleLeft;
+        mStyleTimesBold18.alignment = TextAnchor.MiddleLeft;
 
-        GUI.Label(new Rect(fStartX, fStartY, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_MOVES") + ":", mStyle2);
-        GUI.Label(new Rect(fStartX, fStartY + fYOffset, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_TIME") + ":", mStyle2);
-        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 2, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_UNDO") + ":", mStyle2);
-        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 3, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_INGAME_SCORE") + ":", mStyle2);
-        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 4, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_STARS") + ":", mStyle2);
+        GUI.Label(new Rect(fStartX, fStartY, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_MOVES") + ":", mStyleTimesBold18);
+        GUI.Label(new Rect(fStartX, fStartY + fYOffset, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_TIME") + ":", mStyleTimesBold18);
+        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 2, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_UNDO") + ":", mStyleTimesBold18);
+        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 3, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_INGAME_SCORE") + ":", mStyleTimesBold18);
+        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 4, fNumberWidth, fYOffset), m_Menu.mLoc.Localize("LTXT_STARS") + ":", mStyleTimesBold18);
 
-        mStyle2.alignment = TextAnchor.MiddleRight;
+        mStyleTimesBold18.alignment = TextAnchor.MiddleRight;
 
         // The value column is right-aligned against the panel's right inner edge: 716.8 = 307.2 +
         // 409.6.
         fStartX = (716.8f - fNumberMargin) - fNumberWidth;
 
-        GUI.Label(new Rect(fStartX, fStartY, fNumberWidth, fYOffset), m_iNumMoves.ToString(), mStyle2);
-        GUI.Label(new Rect(fStartX, fStartY + fYOffset, fNumberWidth, fYOffset), m_TimePlayed, mStyle2);
-        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 2, fNumberWidth, fYOffset), m_iNumUndos.ToString(), mStyle2);
-        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 3, fNumberWidth, fYOffset), m_iScore.ToString(), mStyle2);
+        GUI.Label(new Rect(fStartX, fStartY, fNumberWidth, fYOffset), m_iNumMoves.ToString(), mStyleTimesBold18);
+        GUI.Label(new Rect(fStartX, fStartY + fYOffset, fNumberWidth, fYOffset), m_TimePlayed, mStyleTimesBold18);
+        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 2, fNumberWidth, fYOffset), m_iNumUndos.ToString(), mStyleTimesBold18);
+        GUI.Label(new Rect(fStartX, fStartY + fYOffset * 3, fNumberWidth, fYOffset), m_iScore.ToString(), mStyleTimesBold18);
 
         for (int a = 0; a < m_iNumStars; a++)
         {
@@ -157,7 +157,7 @@ public class GameMenuStateResults : GameMenuState
             GUI.DrawTexture(new Rect(fStartX + (fNumberWidth) - (a + 1) * 30 * 1.6f + 6.4f, fStartY + fYOffset * 4 - 6.4f, 56, 56), m_Menu.m_TextureStar[m_iNumStars - 1 - a]);
         }
 
-        mStyle2.alignment = TextAnchor.UpperCenter;
+        mStyleTimesBold18.alignment = TextAnchor.UpperCenter;
 
         Color mOldColor = GUI.color;
 
@@ -169,7 +169,7 @@ public class GameMenuStateResults : GameMenuState
 
         // Only the label's alpha is changed, and GUI.color is put back so later drawing is
         // unaffected.
-        GUI.Label(mContinueButtonRect, mButtonText, mStyle2);
+        GUI.Label(mContinueButtonRect, mButtonText, mStyleTimesBold18);
 
         GUI.color = mOldColor;
 
@@ -196,7 +196,7 @@ public class GameMenuStateResults : GameMenuState
 
     private bool mIsFinalMessage = false;
 
-    private GUIStyle mStyle2 = null;
+    private GUIStyle mStyleTimesBold18 = null;
 
     private TextAnchor mOldTextAnchor;
 }

@@ -73,12 +73,12 @@ public class LevelManager : MonoBehaviour
 					if( node2.NodeType == XmlNodeType.Comment )
 						continue;
 					
-					SMovementsData Moves = new SMovementsData();
+					SMovementsData Move = new SMovementsData();
 					
-					Moves.iCircle = System.Convert.ToInt32(node2.Attributes["circle"].InnerXml);
-					Moves.iSlotMoves = System.Convert.ToInt32(node2.Attributes["slots"].InnerXml);
+					Move.iCircle = System.Convert.ToInt32(node2.Attributes["circle"].InnerXml);
+					Move.iSlotMoves = System.Convert.ToInt32(node2.Attributes["slots"].InnerXml);
 					
-					Data.Moves.Add( Moves );
+					Data.Moves.Add( Move );
 				}
 				m_Levels.Add( Data );
 			}

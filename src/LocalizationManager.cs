@@ -146,18 +146,18 @@ public class LocalizationManager : MonoBehaviour
 		// Writes a count, then the id and value string pairs, in the same order that
 		// ReadBinaryFile expects to read them back.
 		Stream st = new FileStream( "Assets//Resources//Languages//" + m_szLanguage + "_bin.txt", FileMode.Create );
-		BinaryWriter br = new BinaryWriter( st );
+		BinaryWriter bw = new BinaryWriter( st );
 		
-		br.Write( m_Texts.Count ); br.Flush();
+		bw.Write( m_Texts.Count ); bw.Flush();
 		foreach( KeyValuePair<string,string> Pair in m_Texts )
 		{
 			string szId = Pair.Key;
 			string szValue = Pair.Value;
-			br.Write( szId ); br.Flush();
-			br.Write( szValue ); br.Flush();
+			bw.Write( szId ); bw.Flush();
+			bw.Write( szValue ); bw.Flush();
 		}
 
-		br.Close();
+		bw.Close();
 	}
 	
 	void ReadBinaryFile()

@@ -157,8 +157,8 @@ public class MenuStateCredits : MenuState
         {
             Debug.LogWarning("[GUICredits: ReadBinaryFile] Es NULL chaval que tu culo huele mal!");
         }
-        Stream reader = new MemoryStream(asset.bytes);
-        BinaryReader br= new BinaryReader(reader);
+        Stream stream = new MemoryStream(asset.bytes);
+        BinaryReader br= new BinaryReader(stream);
         int num = br.ReadInt32();
         m_CreditsInfo = new List<SCreditsInfo>(num);
         for (int i=0;i<num;i++)
@@ -201,8 +201,8 @@ public class MenuStateCredits : MenuState
     /// </summary>
     void WriteBinaryFile()
     {
-        Stream writer = new FileStream("Assets//Resources//credits_bin.txt", FileMode.Create);
-        BinaryWriter bw = new BinaryWriter(writer);
+        Stream stream = new FileStream("Assets//Resources//credits_bin.txt", FileMode.Create);
+        BinaryWriter bw = new BinaryWriter(stream);
         bw.Write(m_CreditsInfo.Count);
         bw.Flush();
         for (int i = 0; i < m_CreditsInfo.Count; i++)

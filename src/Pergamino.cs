@@ -67,17 +67,17 @@ public class Pergamino : MonoBehaviour
 		}
 
 		int iProfile = PlayerPrefs.GetInt("PROFILE");
-		int nextMessage = -1;
+		int iLevel = -1;
 		m_iTotalPages	= -1;
 		m_iCurrChapter	= -1;
 		if (!bIsFinalMessage){
 			// A forced chapter maps to its start level, e.g. chapter 2 -> 24. Otherwise the
 			// current level is used, and only an exact chapter start level selects a chapter.
-			nextMessage = bIsForcedChapter ? m_iLevels[iChapter] : PlayerPrefs.GetInt("CURR_LEVEL");
+			iLevel = bIsForcedChapter ? m_iLevels[iChapter] : PlayerPrefs.GetInt("CURR_LEVEL");
 		}
 		
 
-		Debug.Log ("Checking pergaminos: Curr level is " + nextMessage);
+		Debug.Log ("Checking pergaminos: Curr level is " + iLevel);
 		Debug.Log ("Checking pergaminos: Curr profile is " + iProfile);
 		Debug.Log ("Checking pergaminos: Num Pages is " + m_NumPages.Length);
 		
@@ -90,7 +90,7 @@ public class Pergamino : MonoBehaviour
 		{
 			for (int i = 0; i < m_iLevels.Length; i++)
 			{
-				if (m_iLevels[i] == nextMessage && i < m_NumPages.Length && i >= 0)
+				if (m_iLevels[i] == iLevel && i < m_NumPages.Length && i >= 0)
 				{
 					m_iTotalPages = m_NumPages[i];
 					m_iCurrChapter = i;
@@ -110,7 +110,6 @@ public class Pergamino : MonoBehaviour
 			if (PlayerPrefs.GetInt(iProfile + "PERGAMINO_" + m_iCurrChapter, 0) == 0 || bIsForcedChapter)
 			{
 				string sTexturePath = "Pergaminos/";
-				string sPagesName = string.Empty;
 				
 				LocalizationManager locMgr = FindObjectOfType(typeof(LocalizationManager)) as LocalizationManager;
 				

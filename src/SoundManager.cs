@@ -252,7 +252,7 @@ public class SoundManager : MonoBehaviour
 		// the fade-out runs.
 		m_bFading = false;
 		
-		StartCoroutine(FadeMusic(fFadeOutTime));
+		StartCoroutine(FadeOutMusic(fFadeOutTime));
 	}
 	
 	public void StopSounds()
@@ -353,7 +353,7 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
-	IEnumerator FadeMusic(float _fFadeOutTime)
+	IEnumerator FadeOutMusic(float _fFadeOutTime)
 	{
 		float fTime = 0.0f;
 		
@@ -492,7 +492,7 @@ public class SoundManager : MonoBehaviour
         if (!m_bActive || m_bLockPlay)
 			return null;
 
-		bool bThereWasNoSpace = false;
+		bool bThereWasSpace = false;
 
 		// Takes the first idle slot. Busy slots are never interrupted, and the call returns null
 		// when all are busy.
@@ -510,13 +510,13 @@ public class SoundManager : MonoBehaviour
                 m_AudioSourcesToEnd[i].volume = fFinalVolume * m_fCurrSoundVolume;
                 
 				m_AudioSourcesToEnd[i].Play();
-				bThereWasNoSpace = true;
+				bThereWasSpace = true;
 
 				return m_AudioSourcesToEnd[i];
 			}
 		}
 
-		if(bThereWasNoSpace == false)
+		if(bThereWasSpace == false)
         {
             Debug.LogError("[SoundManager:PlaySoundToEnd] ERROR: Could not play a sound because the tracks are full!");
         }
