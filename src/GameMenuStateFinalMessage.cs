@@ -22,10 +22,10 @@ public class GameMenuStateFinalMessage : GameMenuState {
 		// English is the fallback for any language other than spanish or catalan.
 		string sPath = "Pergaminos/EN";
 		
-		LocalizationManager mLoc = (LocalizationManager)GameObject.FindObjectOfType(typeof(LocalizationManager));
-		if( mLoc.GetLanguage() =="spanish" ) {
+		LocalizationManager locMgr = (LocalizationManager)GameObject.FindObjectOfType(typeof(LocalizationManager));
+		if( locMgr.GetLanguage() =="spanish" ) {
 			sPath = "Pergaminos/ES";	
-		} else if( mLoc.GetLanguage() =="catalan" ) {
+		} else if( locMgr.GetLanguage() =="catalan" ) {
 			sPath = "Pergaminos/CT";
 		}
 		
@@ -122,8 +122,8 @@ int iProfile = PlayerPrefs.GetInt("PROFILE",0);
 			// right corner.
 			if(GUI.Button(new Rect(879.20f,640f,119.20f,119.20f), "", m_Menu.m_GuiSkin.GetStyle("RoundButton"))) {
 				m_Menu.ShowResultsMenu(true);
-				FadeManager mFader = (FadeManager)GameObject.FindObjectOfType(typeof(FadeManager));
-				mFader.FadeOut(1f,null);
+				FadeManager fader = (FadeManager)GameObject.FindObjectOfType(typeof(FadeManager));
+				fader.FadeOut(1f,null);
 			}
 			
 			GUI.DrawTexture(new Rect(912f,674.4f,50.40f,50.40f), m_Menu.m_TextureContinue);

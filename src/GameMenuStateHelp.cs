@@ -22,10 +22,10 @@ public class GameMenuStateHelp : GameMenuState {
 	 	mOldTextAnchor = m_GuiStyle.alignment;
 		m_GuiStyle.alignment = TextAnchor.UpperCenter;
 		
-		TutorialArrow[] mArrows = (TutorialArrow[])GameObject.FindObjectsOfType(typeof(TutorialArrow));
-		for(int a = 0; a<mArrows.Length; ++a) {
+		TutorialArrow[] arrows = (TutorialArrow[])GameObject.FindObjectsOfType(typeof(TutorialArrow));
+		for(int a = 0; a<arrows.Length; ++a) {
 			// Tutorial arrows are suspended while help is shown, and resumed in OnExit.
-			mArrows[a].StopDrawing(true); 	
+			arrows[a].StopDrawing(true); 	
 		}
 	}
 	
@@ -35,9 +35,9 @@ public class GameMenuStateHelp : GameMenuState {
 		
 		Debug.Log ("=================================> Callling on exit of the state");
 		
-		TutorialArrow[] mArrows = (TutorialArrow[])GameObject.FindObjectsOfType(typeof(TutorialArrow));
-		for(int a = 0; a<mArrows.Length; ++a) {
-			mArrows[a].StopDrawing(false); 
+		TutorialArrow[] arrows = (TutorialArrow[])GameObject.FindObjectsOfType(typeof(TutorialArrow));
+		for(int a = 0; a<arrows.Length; ++a) {
+			arrows[a].StopDrawing(false); 
 		}
 	}
 	

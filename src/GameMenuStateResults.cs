@@ -159,19 +159,19 @@ public class GameMenuStateResults : GameMenuState
 
         mStyleTimesBold18.alignment = TextAnchor.UpperCenter;
 
-        Color mOldColor = GUI.color;
+        Color oldColor = GUI.color;
 
-        Color mNewColor = mOldColor;
+        Color newColor = oldColor;
 
-        mNewColor.a = m_fButtonAlpha;
+        newColor.a = m_fButtonAlpha;
 
-        GUI.color = mNewColor;
+        GUI.color = newColor;
 
         // Only the label's alpha is changed, and GUI.color is put back so later drawing is
         // unaffected.
         GUI.Label(mContinueButtonRect, mButtonText, mStyleTimesBold18);
 
-        GUI.color = mOldColor;
+        GUI.color = oldColor;
 
     }
 

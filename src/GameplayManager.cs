@@ -696,29 +696,29 @@ public class GameplayManager : MonoBehaviour
 			{
 				for (int k = 0; k < height; k++)
 				{
-					int						py	= (int)(Mathf.Floor(j * _xRatio));
-					int						ppy = (int)(Mathf.Floor(k * _yRatio));
+					int						px	= (int)(Mathf.Floor(j * _xRatio));
+					int						py	= (int)(Mathf.Floor(k * _yRatio));
 					
 					// Neighbour indices clamp at the last row or column so the right and top edges
 					// sample the edge pixel twice instead of going out of range.
-					int						x	= py+1; 
+					int						x	= px+1; 
 					if (x>= source.width) 
-						x = py;
+						x = px;
 					
-					int						y	= ppy+1 ; 
+					int						y	= py+1 ; 
 					if (y>= source.height) 
-						y = ppy ;
+						y = py ;
 
-					// Fractional weights: at ratio 1.5, j = 3 gives sample 4.5, so py = 4 and w =
+					// Fractional weights: at ratio 1.5, j = 3 gives sample 4.5, so px = 4 and w =
 					// 0.5, and the two columns are blended evenly.
-					float					w	= (j * _xRatio)-py;
-					float					z	= (k * _yRatio)-ppy;
+					float					w	= (j * _xRatio)-px;
+					float					z	= (k * _yRatio)-py;
 					float					s	= 1 - w;
 					float					q	= 1 - z;
 
-					c1 = source.GetPixel(py, ppy);
-					c2 = source.GetPixel(x, ppy);
-					c3 = source.GetPixel(py, y);
+					c1 = source.GetPixel(px, py);
+					c2 = source.GetPixel(x, py);
+					c3 = source.GetPixel(px, y);
 					
 					float					b	= s * c1.b + w * c2.b;
 					float					b2	= s * c3.b + w * source.GetPixel(x,y).b;

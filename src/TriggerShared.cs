@@ -9,9 +9,9 @@ public class TriggerShared : MonoBehaviour {
 	void Start () {
 
         // A GameplayManager must exist in the scene when Start runs.
-        GameplayManager oGL = FindObjectOfType(typeof(GameplayManager)) as GameplayManager;
+        GameplayManager oGameplay = FindObjectOfType(typeof(GameplayManager)) as GameplayManager;
 
-        m_Circles = oGL.GetCircles();
+        m_Circles = oGameplay.GetCircles();
 
 	}
 
